@@ -1,0 +1,6 @@
+/// <summary>
+/// Lets callers check whether this instance is the singleton object.
+/// </summary>
+interface ISingletonMonoBehaviour {
+	bool isSingletonObject {get;}
+}

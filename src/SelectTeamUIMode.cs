@@ -1,0 +1,9 @@
+/// <summary>
+/// None is last at value 2.
+/// </summary>
+public enum SelectTeamUIMode
+{
+    TeamLoadout,
+    SpecialLoadout,
+    None
+}

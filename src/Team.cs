@@ -1,0 +1,7 @@
+/// <summary>
+/// Friend is value 0, the default for a new field.
+/// </summary>
+public enum Team {
+    Friend,
+    Foe
+}
