@@ -379,7 +379,7 @@ public class GroundUnit : MonoBehaviour
 
         #region Upgrade Alterations
 
-        else if (this.Team == Team.Hero && gameSaveContainer != null)
+        else if (this.Team == Team.Friend && gameSaveContainer != null)
         {
             // Hero levels
             // Apply purchased upgrades
@@ -495,11 +495,7 @@ public class GroundUnit : MonoBehaviour
             // AlignToGround every frame while moving.
             GroundOffset = GetGroundOffset();
 
-            // Vendor units start waiting until hero purchases one to run.
-            if (GroundUnitType != GroundUnitType.Vendor)
-            {
-                GroundUnitState     = GroundUnitState.Walking;
-            }
+            GroundUnitState     = GroundUnitState.Walking;
             // Definition-only initialization never sets IsInitialized, so such a unit never runs
             // Update logic.
             IsInitialized       = true;
@@ -658,7 +654,7 @@ public class GroundUnit : MonoBehaviour
 
 			// Walk away from the battlefield
 			var direction =  1.0f;
-			if (Team == Team.Hero)
+			if (Team == Team.Friend)
 			{
 				direction = -1.0f;
 				transform.localScale = 	new Vector3(-1.0f, 1.0f, 
@@ -712,7 +708,7 @@ public class GroundUnit : MonoBehaviour
 					if (UnitUI)
 						UnitUI.transform.localScale = transform.localScale;
 				}
-				else if (((unitToShadow.transform.position.x - MaxDistanceToShadowUnit) > transform.position.x) && Team == Team.Hero)
+				else if (((unitToShadow.transform.position.x - MaxDistanceToShadowUnit) > transform.position.x) && Team == Team.Friend)
 				{
 					// We are can see the unit we are shadowing, but we are too far away. 
 					// Keep walking towards the unit.
@@ -722,7 +718,7 @@ public class GroundUnit : MonoBehaviour
 					if (UnitUI)
 						UnitUI.transform.localScale = transform.localScale;
 				}
-                else if (((unitToShadow.transform.position.x - (MaxDistanceToShadowUnit / 2.0f)) < transform.position.x) && Team == Team.Hero)
+                else if (((unitToShadow.transform.position.x - (MaxDistanceToShadowUnit / 2.0f)) < transform.position.x) && Team == Team.Friend)
                 {
                     // We are too close to the unit we are shadowing - turn around and head back.
                     direction = -1.0f;
@@ -741,7 +737,7 @@ public class GroundUnit : MonoBehaviour
 		                sprite.Play("static");
 				}
 			}
-            else if (Team == Team.Hero)
+            else if (Team == Team.Friend)
             {
                 // No one to shadow - walk towards the foe spawn
                 direction = 1.0f;
@@ -885,14 +881,14 @@ public class GroundUnit : MonoBehaviour
         // side dies and walks off.
         if (levelManager.LevelState == LevelState.Won)
         {
-            if (Team == Team.Hero)
+            if (Team == Team.Friend)
                 GroundUnitState = GroundUnitState.Won;
             else
                 GroundUnitState = GroundUnitState.Dead;
         }
         else if (levelManager.LevelState == LevelState.Lost)
         {
-            if (Team == Team.Hero)
+            if (Team == Team.Friend)
                 GroundUnitState = GroundUnitState.Dead;
             else
                 GroundUnitState = GroundUnitState.Won;
@@ -921,7 +917,7 @@ public class GroundUnit : MonoBehaviour
             return;
 
         RaycastHit[] hitsHere;
-        if (Team == Team.Hero)
+        if (Team == Team.Friend)
             hitsHere = Physics.RaycastAll (transform.position + new Vector3(MinMeleeTargetSeekDistance, MeleeTargetRayVerticalOffset, 0), Vector3.right, MaxMeleeTargetSeekDistance - MinMeleeTargetSeekDistance);
         else
             hitsHere = Physics.RaycastAll (transform.position + new Vector3(-MinMeleeTargetSeekDistance, MeleeTargetRayVerticalOffset, 0), Vector3.left, MaxMeleeTargetSeekDistance - MinMeleeTargetSeekDistance);
@@ -929,7 +925,7 @@ public class GroundUnit : MonoBehaviour
         RaycastHit[] hitsTop;
         // A second ray cast along -Z at the near edge of the seek range catches colliders the
         // horizontal ray starts inside of, such as an enemy standing right against this unit.
-        if (Team == Team.Hero)
+        if (Team == Team.Friend)
             hitsTop = Physics.RaycastAll (transform.position + new Vector3(MinMeleeTargetSeekDistance, MeleeTargetRayVerticalOffset, 20), new Vector3(0, 0, -1), 40);
         else
             hitsTop = Physics.RaycastAll (transform.position + new Vector3(-MinMeleeTargetSeekDistance, MeleeTargetRayVerticalOffset, 20), new Vector3(0, 0, -1), 40);
@@ -992,7 +988,7 @@ public class GroundUnit : MonoBehaviour
             return;
 
         RaycastHit[] hits;
-        if (Team == Team.Hero)
+        if (Team == Team.Friend)
             hits = Physics.RaycastAll (transform.position + new Vector3(MinProjectileTargetSeekDistance, ProjectileTargetRayVerticalOffset, 0), Vector3.right, MaxProjectileTargetSeekDistance - MinProjectileTargetSeekDistance);
         else
             hits = Physics.RaycastAll (transform.position + new Vector3(-MinProjectileTargetSeekDistance, ProjectileTargetRayVerticalOffset, 0), Vector3.left, MaxProjectileTargetSeekDistance - MinProjectileTargetSeekDistance);
@@ -1057,7 +1053,7 @@ public class GroundUnit : MonoBehaviour
         if (ShouldShadowUnit && unitToShadow != null)
         {
             // See if we have made it all the way in. 
-            if ((unitToShadow.transform.position.x - (MaxDistanceToShadowUnit / 2.0f)) < transform.position.x && Team == Team.Hero)
+            if ((unitToShadow.transform.position.x - (MaxDistanceToShadowUnit / 2.0f)) < transform.position.x && Team == Team.Friend)
             {
                 // We are not all the way in.
                 HealTarget = null;
@@ -1173,7 +1169,7 @@ public class GroundUnit : MonoBehaviour
         RaycastHit[] hits;
         // These range checks cast from the unit's centre height, unlike the search rays which add
         // the vertical offset, so a target found by search can be judged out of range.
-        if (Team == Team.Hero)
+        if (Team == Team.Friend)
             hits = Physics.RaycastAll   (transform.position + new Vector3(MinMeleeTargetSeekDistance, 0, 0), Vector3.right, MaxMeleeTargetSeekDistance - MinMeleeTargetSeekDistance);
         else
             hits = Physics.RaycastAll   (transform.position - new Vector3(MinMeleeTargetSeekDistance, 0, 0), Vector3.left, MaxMeleeTargetSeekDistance - MinMeleeTargetSeekDistance);
@@ -1198,7 +1194,7 @@ public class GroundUnit : MonoBehaviour
 			return false;
 
 		RaycastHit[] hits;
-		if (Team == Team.Hero)
+		if (Team == Team.Friend)
 			hits = Physics.RaycastAll   (transform.position + new Vector3(MinProjectileTargetSeekDistance, 0, 0), Vector3.right, MaxProjectileTargetSeekDistance - MinProjectileTargetSeekDistance);
 		else
 			hits = Physics.RaycastAll   (transform.position - new Vector3(MinProjectileTargetSeekDistance, 0, 0), Vector3.left, MaxProjectileTargetSeekDistance - MinProjectileTargetSeekDistance);

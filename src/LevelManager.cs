@@ -124,7 +124,7 @@ public class LevelManager : MonoBehaviour
         FriendCastle.Initialize(0, this.gameSaveContainer);
         FoeCastle.Initialize(levelConfig.EnemyCastleLevel, this.gameSaveContainer);
 
-        if (levelConfig.Atmosphere != Atmospher.None)
+        if (levelConfig.Atmosphere != LevelAtmosphere.None)
         {     
             Transform t = ((GameObject)GameObject.Instantiate(Resources.Load("Atmosphere/" + levelConfig.Atmosphere))).transform;
             t.parent = Camera.mainCamera.transform;
@@ -218,7 +218,7 @@ public class LevelManager : MonoBehaviour
             Spitballers eTower = originalTower.GetComponent<Spitballers>();
             eTower.Initialize(levelConfig.TowerLevel);
 
-            if (levelConfig.Location == LevelLocation.Ocean)
+            if (levelConfig.Location == LevelLocation.Playground)
             {
                 eTower.transform.localPosition = new Vector3(1.78f, 0.755f, eTower.transform.localPosition.z);
             }
@@ -444,7 +444,7 @@ public class LevelManager : MonoBehaviour
 
                     if (message.Delay < 0.0f)
                     {
-                        if (message.Side == LeftRight.Left)
+                        if (message.Side == MessageSide.Left)
                         {
                             MessagePanelLeft.Show(message.Title, message.SubTitle, message.Icon0, message.Icon1, message.HangDelay, message.Sound);
                         }

@@ -304,7 +304,7 @@ public class LevelSelectPopup : MenuScreen
 			WeatherSprite.spriteName = "fallingleaves_weather_icon";
 			WeatherSprite.alpha = 1;
 		}
-		else if(levelConfig.Atmosphere == LevelAtmosphere.Sun)
+		else if(levelConfig.Atmosphere == LevelAtmosphere.None)
 		{
 			WeatherValueLabel.text = "Sunny";
 			WeatherSprite.spriteName = "clear_weather_icon";

@@ -61,7 +61,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_charge_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.MeleeAttack)
+		else if (SpecialAttackType == global::SpecialAttackType.Melee_Special_0)
 		{
 			Button.hoverSprite = "special_slash_button";
 			Button.normalSprite = "special_slash_button";

@@ -71,9 +71,9 @@ public class MinimapBar : MonoBehaviour {
             icon.sprite.transform.localPosition = new Vector3(LeftmostUnitMapPosition + unitFraction * (RightmostUnitMapPosition - LeftmostUnitMapPosition), icon.sprite.transform.localPosition.y, icon.sprite.transform.localPosition.z);
 
           
-            // A living friendly minion's icon copies the sign of its unit's x scale, so it faces
+            // The living hero's icon copies the sign of its unit's x scale, so it faces
             // the same way.
-            if (icon.unit.Team == Team.Friend && icon.unit.GroundUnitType == GroundUnitType.Minion)
+            if (icon.unit.Team == Team.Friend && icon.unit.GroundUnitType == GroundUnitType.Player)
             {
                 if (icon.unit.transform.localScale.x < 0f && icon.sprite.transform.localScale.x > 0f)
                 {
@@ -174,8 +174,8 @@ public class MinimapBar : MonoBehaviour {
             newSprite.transform.localScale = new Vector3(-1f * newSprite.transform.localScale.x, newSprite.transform.localScale.y, newSprite.transform.localScale.z);
         }
 
-        // Minion icons draw above other unit icons.
-        if (unit.GroundUnitType == GroundUnitType.Minion)
+        // The hero's icon draws above other unit icons.
+        if (unit.GroundUnitType == GroundUnitType.Player)
         {
             newSprite.depth = 5;
         }

@@ -30,7 +30,7 @@ public class NoTargetProjectile : MonoBehaviour {
 	}
 	
 	public void Initialize () {
-		if(Team == Team.Player) {
+		if(Team == Team.Friend) {
 			transform.position = GroundUnit.transform.position + StartPositionOffset;
 		}
 		else {
@@ -69,7 +69,7 @@ public class NoTargetProjectile : MonoBehaviour {
 		else {
 			MaxAirTime -= Time.deltaTime;
 			float forwardMod = 1f;
-			if(Team == Team.Player) {
+			if(Team == Team.Friend) {
 				forwardMod = 1f;
 				transform.localScale = new Vector3(1f, 1f, 1f);
 			}

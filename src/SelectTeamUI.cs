@@ -2,15 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 
-/// <summary>
-/// None is the initial mode, so the first Show call always switches.
-/// </summary>
-public enum SelectTeamUIMode {
-	TeamLoadout,
-	SpecialLoadout,
-	None
-}
-
 public class SelectTeamUI : MonoBehaviour {
 	[HideInInspector] public SelectTeamUIMode currentMode = SelectTeamUIMode.None;
 	
@@ -229,7 +220,7 @@ public class SelectTeamUI : MonoBehaviour {
 			ForecastSprite1.spriteName = "rain_weather_icon";
 		} else if (levelConfig.Atmosphere == LevelAtmosphere.Snow) {
 			ForecastSprite1.spriteName = "snow_weather_icon";
-		} else if (levelConfig.Atmosphere == LevelAtmosphere.Clear) {
+		} else if (levelConfig.Atmosphere == LevelAtmosphere.None) {
 			ForecastSprite1.spriteName = "clear_weather_icon";
 		} else {
 			ForecastSprite1.alpha = 0f;

@@ -12,7 +12,7 @@ public class SelectTeamUI_UnitSelectedSpriteButton : MonoBehaviour {
 		
 		// Removal is ignored unless the UI is in Loadout mode, which keeps clicks from acting in
 		// other modes.
-		if(this.SelectTeamManager.selectTeamUI.currentMode != SelectTeamUIMode.Loadout)
+		if(this.SelectTeamManager.selectTeamUI.currentMode != SelectTeamUIMode.TeamLoadout)
 			return;
 		
 		this.SelectTeamManager.RemoveUnit(UnitSelectedSprite.GroundUnitType);
