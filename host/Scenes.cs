@@ -68,6 +68,8 @@ public static class Scenes
         LandingPage_GiftizButton giftiz = Add<LandingPage_GiftizButton>("GiftizButton", landing);
         giftiz.imageButtonBackground = giftiz.Plus<UISprite>();
         giftiz.imageButton = giftiz.Plus<UIImageButton>();
+        giftiz.imageButtonBackground.spriteName = "giftiz_logo";
+        giftiz.Plus<LandingPageButtonHandler>().Tag = "giftiz";
 
         OverviewScreen overview = Screen<OverviewScreen>("OverviewScreen");
         overview.ResearchTower = Add<MenuItemAnimator>("ResearchTower", overview);
