@@ -54,6 +54,8 @@ public static class Scenes
     static void Menu()
     {
         Add<Camera>("Main Camera");
+        // The NGUI root and its camera, which the hero looks up when the upgrade screen shows it.
+        Add<Camera>("Camera", Obj("UI Root (2D)"));
         AudioControllerVolumeInitializer volume = Add<AudioControllerVolumeInitializer>("AudioControllerVolumeInitializer");
         volume.PlayerPrefsKey_Music = "Music";
         volume.PlayerPrefsKey_SFX = "SFX";
