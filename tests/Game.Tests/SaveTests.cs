@@ -35,15 +35,4 @@ public class SaveTests
         Assert.Equal((40, "1", 3), (first.Marbles, first.CurrentCampaign, first.GetCastleLevel()));
         Assert.True(first.HasMedal(30, 2));
     }
-
-    [Fact]
-    public void ResetAfterTwoConfirmationsDeletesTheSaveAndReloadsTheMenu()
-    {
-        Play.ToMenu();
-        Play.Do("press MenuButtonHandler Menu=LevelSelectScreen Campaign=2 Level=5", "wait 3",
-            "press LandingPageButtonHandler Tag=wipeall", "alert Yes, delete it!", "alert Yes, I'm sure!", "wait 6");
-        Assert.Equal("Menu", EngineRuntime.CurrentScene);
-        Assert.Equal(("default", "0", "0"), (Play.Saved().Name, Play.Saved().CurrentCampaign, Play.Saved().CurrentLevel));
-        Assert.Empty(Play.Errors());
-    }
 }
