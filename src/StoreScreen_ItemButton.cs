@@ -28,6 +28,7 @@ public class StoreScreen_ItemButton : MonoBehaviour
     {
         ButtonHandler.ItemCode = itemCode;
         ProductID = itemCode;
+        itemCode = itemCode.ToUpper();
         if (itemCode == "MARBLES_LARGE" || itemCode == "MARBLES_LARGE_MAC")
         {
             ItemSprite.spriteName = "store_bag_l_marble";
