@@ -255,6 +255,18 @@ public static class Scenes
         {
             tutorial.menuItemAnimator = tutorial.Plus<MenuItemAnimator>();
         }
+        // The stat panels hold what they show, so it goes when the code shrinks them (nothing picked).
+        ui.UnitDisplayPanel = Obj("UnitDisplayPanel", ui).transform;
+        foreach (string label in new[] { "Name", "ShortDescription", "MaxBuild", "Armor", "Speed", "Health", "Recharge", "Level", "Attack", "Cost" })
+        {
+            Add<UILabel>("UnitDisplay_" + label + "Label", ui.UnitDisplayPanel);
+        }
+        ui.DamageOrHealSprite = Add<UISprite>("DamageOrHealSprite", ui.UnitDisplayPanel);
+        ui.SpecialAttackDisplayPanel = Obj("SpecialAttackDisplayPanel", ui).transform;
+        foreach (string label in new[] { "Name", "ShortDescription", "Recharge", "Description", "Cost", "Count", "Level" })
+        {
+            Add<UILabel>("SpecialAttackDisplay_" + label + "Label", ui.SpecialAttackDisplayPanel);
+        }
 
         ui.NextButtonSprite = Add<UISprite>("NextButton", ui);
         ui.NextButton = ui.NextButtonSprite.Plus<UIImageButton>();
@@ -407,6 +419,8 @@ public static class Scenes
             LoadoutButton(button).Plus<Loadout_SpecialAttackButtonHandler>();
             Add<UISprite>("CancelSprite", button);
         }
+        Add<Loadout_ContinueButtonHandler>("ContinueButton", ui);
+        Add<Loadout_BackButtonHandler>("BackButton", ui);
     }
 
     static void StoryScene()
