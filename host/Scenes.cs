@@ -343,21 +343,28 @@ public static class Scenes
         ResultScreen result = manager.ResultScreen = Add<ResultScreen>("ResultScreen", ui);
         result.menuItemAnimator = result.Plus<MenuItemAnimator>();
         result.MedalSprites = Row<UISprite>("MedalSprite", 3, result);
+        result.ScoreLabel = Add<UILabel>("ScoreLabel", result);
+        result.ScoreLabel.text = "0";
         result.AchievementBarSprites = Row<UISprite>("AchievementBarSprite", 3, result);
         result.AchievementRewardSprites = Row<UISprite>("AchievementRewardSprite", 3, result);
         result.AchievementLabels = Row<UILabel>("AchievementLabel", 3, result);
         result.AchievementRewardLabels = Row<UILabel>("AchievementRewardLabel", 3, result);
-        result.TutorialPopups = Row<UITutorialPopup>("TutorialPopup", 6, result);
-        foreach (UITutorialPopup tutorial in result.TutorialPopups)
+        result.TutorialPopups = Row<UITutorialPopup>("TutorialPopup", 6, ui); // over the result screen, shown before it
+        for (int i = 0; i < 3; i++)
         {
-            tutorial.menuItemAnimator = tutorial.Plus<MenuItemAnimator>();
+            result.MedalSprites[i].spriteName = "GameplayResult_Medal" + i;
+        }
+        for (int i = 0; i < 6; i++)
+        {
+            result.TutorialPopups[i].menuItemAnimator = result.TutorialPopups[i].Plus<MenuItemAnimator>();
+            Add<UISprite>("Popup", result.TutorialPopups[i]).spriteName = "GameplayResult_Tutorial" + i;
         }
         result.NotificationPopups = new NotificationPopup[0];
         result.Buttons = Obj("Buttons", result).transform;
-        result.ReplayButton = ResultButton(result, "ReplayButton", "replay");
-        result.NextButton = ResultButton(result, "NextButton", "next");
-        result.MenuButton = ResultButton(result, "MenuButton", "menu");
-        Badge(ResultButton(result, "UpgradesButton", "upgrades"), out result.NewUpgradesLabel,
+        result.ReplayButton = ResultButton(result, "ReplayButton", "replay", "GameplayResult_BTN_Replay");
+        result.NextButton = ResultButton(result, "NextButton", "next", "GameplayResult_BTN_Next");
+        result.MenuButton = ResultButton(result, "MenuButton", "menu", "GameplayResult_BTN_Calendar");
+        Badge(ResultButton(result, "UpgradesButton", "upgrades", "GameplayResult_BTN_Upgrades"), out result.NewUpgradesLabel,
             out result.NewUpgradesNotifier, out result.NewUpgradesBanner);
     }
 
@@ -489,10 +496,11 @@ public static class Scenes
         return image;
     }
 
-    static UIImageButton ResultButton(ResultScreen result, string name, string tag)
+    static UIImageButton ResultButton(ResultScreen result, string name, string tag, string sprite)
     {
         UIImageButton button = Add<UIImageButton>(name, result.Buttons);
         Add<UISprite>("Background", button);
+        button.normalSprite = sprite;
         ResultScreenButtonHandler handler = button.Plus<ResultScreenButtonHandler>();
         handler.ResultScreen = result;
         handler.Tag = tag;
