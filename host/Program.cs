@@ -53,6 +53,8 @@ public static class Program
                 break;
             }
         }
+        // The engine writes PlayerPrefs when the application quits.
+        PlayerPrefs.Save();
         return 0;
     }
 }
