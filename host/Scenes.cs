@@ -53,7 +53,7 @@ public static class Scenes
 
     static void Menu()
     {
-        Add<Camera>("Main Camera");
+        Add<Camera>("Main Camera").Plus<MenuCamera>();
         // The NGUI root and its camera, which the hero looks up when the upgrade screen shows it.
         Add<Camera>("Camera", Obj("UI Root (2D)"));
         AudioControllerVolumeInitializer volume = Add<AudioControllerVolumeInitializer>("AudioControllerVolumeInitializer");
@@ -75,6 +75,23 @@ public static class Scenes
 
         OverviewScreen overview = Screen<OverviewScreen>("OverviewScreen");
         overview.ResearchTower = Add<MenuItemAnimator>("ResearchTower", overview);
+        // The overview's playground props: the treehouse, the fat kid, a patrolling unit, the tank.
+        OverviewScreen_Treehouse treehouse = Add<OverviewScreen_Treehouse>("Treehouse", overview);
+        treehouse.InsideSprite = Add<UISprite>("InsideSprite", treehouse);
+        treehouse.InsideSprite.spriteName = "MainPlayground_TreeHouse_Inside0";
+        treehouse.HeroHideTime = treehouse.HeroShowTime = 4f;
+        treehouse.SparkHideTime = 3f;
+        treehouse.SparkOnTime = treehouse.SparkOffTime = 0.1f;
+        treehouse.SparkLoopDelayTime = 0.5f;
+        treehouse.SparkCount = 3;
+        treehouse.SparkLoops = 2;
+        Add<OverviewScreen_FatKid>("FatKid", overview);
+        OverviewScreen_PatrolUnit patrol = Add<OverviewScreen_PatrolUnit>("PatrolUnit", overview);
+        patrol.Step1_X = -0.5f;
+        patrol.Step1_Y = 0.05f;
+        patrol.Step2_X = 0.5f;
+        patrol.Step2_Y = 0.1f;
+        Add<OverviewScreen_Tank>("Tank", overview);
 
         CampaignSelectScreen campaigns = Screen<CampaignSelectScreen>("CampaignSelectScreen");
         campaigns.DragPanel = Add<UIDraggablePanel>("DragPanel", campaigns);
@@ -347,12 +364,17 @@ public static class Scenes
         result.AchievementRewardSprites = Row<UISprite>("AchievementRewardSprite", 3, result);
         result.AchievementLabels = Row<UILabel>("AchievementLabel", 3, result);
         result.AchievementRewardLabels = Row<UILabel>("AchievementRewardLabel", 3, result);
-        result.TutorialPopups = Row<UITutorialPopup>("TutorialPopup", 6, result);
+        // The popups sit beside the result screen: some show while it is still hidden.
+        result.TutorialPopups = Row<UITutorialPopup>("TutorialPopup", 6, ui);
         foreach (UITutorialPopup tutorial in result.TutorialPopups)
         {
             tutorial.menuItemAnimator = tutorial.Plus<MenuItemAnimator>();
         }
-        result.NotificationPopups = new NotificationPopup[0];
+        result.NotificationPopups = new[]
+        {
+            Notification(ui, "NewFriendPopup", GroundUnitType.Peon, SpecialAttackType.None, 0),
+            Notification(ui, "NewPerkPopup", GroundUnitType.None, SpecialAttackType.Melee_Special_0, 1)
+        };
         result.Buttons = Obj("Buttons", result).transform;
         result.ReplayButton = ResultButton(result, "ReplayButton", "replay");
         result.NextButton = ResultButton(result, "NextButton", "next");
@@ -497,6 +519,17 @@ public static class Scenes
         handler.ResultScreen = result;
         handler.Tag = tag;
         return button;
+    }
+
+    /// <summary>A popup for what the first win of a level unlocks (the upgrades that come free then).</summary>
+    static NotificationPopup Notification(Component parent, string name, GroundUnitType unit, SpecialAttackType perk, int level)
+    {
+        NotificationPopup popup = Add<NotificationPopup>(name, parent);
+        popup.menuItemAnimator = popup.Plus<MenuItemAnimator>();
+        popup.GroundUnitType = unit;
+        popup.SpecialAttackType = perk;
+        popup.UnlocksAfterLevel = level;
+        return popup;
     }
 
     /// <summary>The new-upgrades badge on an upgrades button (so it hides with the button).</summary>
