@@ -13,9 +13,17 @@ public class SpitballersProjectile : NoTargetProjectile
 
 	public void Initialize(Spitballers owner)
 	{
-		Team = owner.Team;
 		SplashFactor = owner.SplashFactor;
 		SplashRange = owner.SplashRange;
+		Launch(owner.Team, owner.transform);
+	}
+
+	/// <summary>
+	/// Takes the owner's team and starts from the owner at StartPositionOffset, mirrored for the foe side.
+	/// </summary>
+	protected void Launch(Team team, Transform owner)
+	{
+		Team = team;
 
 		Vector3 offset = StartPositionOffset;
 		if (Team != Team.Friend)
@@ -23,8 +31,8 @@ public class SpitballersProjectile : NoTargetProjectile
 			offset.x = -offset.x;
 		}
 
-		// Just in front of the tower in depth.
-		transform.position = owner.transform.position + offset + new Vector3(0f, 0f, -0.0001f);
+		// Just in front of the owner in depth.
+		transform.position = owner.position + offset + new Vector3(0f, 0f, -0.0001f);
 
 		isInitialized = true;
 	}
