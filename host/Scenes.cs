@@ -333,6 +333,15 @@ public static class Scenes
 
         manager.PausePanel = Add<PausePanel>("PausePanel", ui);
         manager.PausePanel.menuItem = manager.PausePanel.Plus<MenuItemAnimator>();
+        // Pause in the HUD; resume, restart ("0") and leave ("1") on the pause panel.
+        Add<UIImageButton>("PauseButton", top).Plus<PauseButtonHandler>();
+        Add<UIImageButton>("ResumeButton", manager.PausePanel).Plus<PauseButtonHandler>().ShouldPause = false;
+        foreach ((string name, string tag) in new[] { ("RestartButton", "0"), ("LeaveButton", "1") })
+        {
+            PauseMenuButtonHandler handler = Add<UIImageButton>(name, manager.PausePanel).Plus<PauseMenuButtonHandler>();
+            handler.Tag = tag;
+            handler.PausePanel = manager.PausePanel;
+        }
         manager.PausePanel.upgradesButton = Add<UIImageButton>("UpgradesButton", manager.PausePanel);
         PauseMenuButtonHandler upgradesHandler = manager.PausePanel.upgradesButton.Plus<PauseMenuButtonHandler>();
         upgradesHandler.Tag = "2";

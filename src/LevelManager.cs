@@ -774,7 +774,7 @@ public class LevelManager : MonoBehaviour
         {
             var go = (GameObject)Instantiate(Resources.Load("Special/Nuke"));
             var nuke = go.GetComponent<Nuke>();
-            nuke.Initialize(Player, foeUnits, friendUnits);
+            nuke.Initialize(Player, friendUnits, foeUnits);
             AudioController.Play("NukeDial");
         }
         else

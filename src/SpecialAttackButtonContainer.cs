@@ -42,10 +42,11 @@ public class SpecialAttackButtonContainer : MonoBehaviour
 		{
 			SpecialAttackDefinition sad = levelManager.GetSpecialAttackDefinition(i);
 			// A slot with no definition loses its button entirely; the array entry is nulled so
-			// later code can tell.
+			// later code can tell, such as this loop when it runs again after a charge is used.
 			if (sad == null)
 			{
-				UnityEngine.Object.Destroy(buttons[i].gameObject);
+				if (buttons[i] != null)
+					UnityEngine.Object.Destroy(buttons[i].gameObject);
 				buttons[i] = null;
 			}
 			else

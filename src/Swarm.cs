@@ -128,16 +128,16 @@ public class Swarm : MonoBehaviour
 			}
 			
 			float multi = 1f;
-			// Foes move toward +x and friends toward -x; the negative x scale mirrors the sprite
-			// so it faces the way it moves.
+			// Friends move toward +x (the foes' side) and foes toward -x; the negative x scale
+			// mirrors the sprite so it faces the way it moves.
 			if (Team == Team.Foe)
 			{
-				multi = 1f;
+				multi = -1f;
 				this.transform.localScale = new Vector3(1f, 1f, 1f);
 			}
 			else
 			{
-				multi = -1f;
+				multi = 1f;
 				this.transform.localScale = new Vector3(-1f, 1f, 1f);
 			}
 			
@@ -158,12 +158,12 @@ public class Swarm : MonoBehaviour
 			float multi = 1f;
 			if (Team == Team.Foe)
 			{
-				multi = 1f;
+				multi = -1f;
 				this.transform.localScale = new Vector3(1f, 1f, 1f);
 			}
 			else
 			{
-				multi = -1f;
+				multi = 1f;
 				this.transform.localScale = new Vector3(-1f, 1f, 1f);
 			}
 
