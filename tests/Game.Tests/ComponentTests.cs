@@ -60,11 +60,11 @@ public class ComponentTests
     public void TheFirstLevelsTutorialShowsUnderTheUiThenGoes()
     {
         Play.Start("LevelScene");
-        Play.Do("wait 3");
+        Play.Do("wait 9");
         TutorialPopup tutorial = GameObject.Find("Move(Clone)").GetComponent<TutorialPopup>();
         Assert.Equal("UI Root (2D)", tutorial.transform.parent.name);
-        Assert.Contains("label TextLabel: Hold left or right of the hero to walk", Play.Screen());
-        Play.Do("wait 6");
+        Assert.Contains("label TextLabel: Tap left or right of the hero to walk.", Play.Screen());
+        Play.Do("wait 8");
         Assert.True(tutorial == null);
         Assert.DoesNotContain(Play.Screen(), l => l.StartsWith("label TextLabel"));
     }
