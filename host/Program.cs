@@ -240,17 +240,10 @@ public static class Commands
         button.SendMessage("OnClick");
     }
 
+    /// <summary>A public field, as a scene file sets in the inspector.</summary>
     static FieldInfo Field(Type type, string name)
     {
-        for (Type t = type; t != null; t = t.BaseType)
-        {
-            FieldInfo field = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                return field;
-            }
-        }
-        return null;
+        return type.GetField(name, BindingFlags.Public | BindingFlags.Instance);
     }
 
     static object Value(Type type, string text)
