@@ -138,8 +138,8 @@ public static class Commands
 
     /// <summary>
     /// What is on screen, in hierarchy order: each active object whose world scale is not (nearly)
-    /// zero carrying an enabled label ("label name: text") or sprite ("sprite name: spriteName") with
-    /// alpha above 0 and something to draw (text or a sprite name), then the open alert.
+    /// zero carrying an enabled label ("label name: text"), sprite ("sprite name: spriteName") or text
+    /// mesh ("text name: text") with alpha above 0 and something to draw, then the open alert.
     /// </summary>
     public static List<string> Screen()
     {
@@ -159,6 +159,11 @@ public static class Commands
             if (sprite != null && sprite.enabled && sprite.alpha > 0f && !string.IsNullOrEmpty(sprite.spriteName))
             {
                 lines.Add("sprite " + go.name + ": " + sprite.spriteName);
+            }
+            tk2dTextMesh mesh = go.GetComponent<tk2dTextMesh>();
+            if (mesh != null && mesh.enabled && mesh.color.a > 0f && !string.IsNullOrEmpty(mesh.text))
+            {
+                lines.Add("text " + go.name + ": " + mesh.text);
             }
         }
         if (EtceteraAndroid.OpenAlert != null)

@@ -358,6 +358,26 @@ public class LevelTests
         Assert.Equal(GroundUnitState.Dead, knight.GroundUnitState);
     }
 
+    /// <summary>The unit data's matchups act in play: a knight hits a peon half as hard again, and a peon's hits on a knight lose a quarter.</summary>
+    [Fact]
+    public void AMatchupInTheUnitDataScalesTheDamageBetweenTwoUnitTypesInALevel()
+    {
+        LevelManager level = Level(0, save => Choose(save, "Knight"));
+        level.BuildCurrency = 20;
+        Play.Do("click GroundUnitButtonContainer/Button0/Image Button", "wait 0.1");
+        GroundUnit knight = Assert.Single(Units(Team.Friend));
+        GroundUnit peon = Units(Team.Foe)[0];
+        // They meet away from the hero, so only the two of them fight.
+        knight.transform.position = new Vector3(1f, knight.transform.position.y, knight.transform.position.z);
+        peon.transform.position = new Vector3(1.2f, peon.transform.position.y, peon.transform.position.z);
+        for (int i = 0; i < 100 && (peon.TotalDamageTaken == 0f || knight.TotalDamageTaken == 0f); i++)
+        {
+            Play.Do("wait 0.05");
+        }
+        Assert.Equal(15f * 1.5f, peon.TotalDamageTaken, 3);
+        Assert.Equal(10f * 0.75f * 0.9f, knight.TotalDamageTaken, 3);
+    }
+
     /// <summary>
     /// A weather penalty applies in its atmosphere only; a setting bonus needs its upgrade. Core
     /// stats keep the values from before both.
