@@ -72,6 +72,13 @@ public static class Scenes
         giftiz.imageButton = giftiz.Plus<UIImageButton>();
         giftiz.imageButtonBackground.spriteName = "giftiz_logo";
         giftiz.Plus<LandingPageButtonHandler>().Tag = "giftiz";
+        // Play goes straight to team select; reset asks twice, then wipes the save.
+        Add<LandingPageButtonHandler>("PlayButton", landing).Tag = "play";
+        Add<LandingPageButtonHandler>("ResetButton", landing).Tag = "wipeall";
+        MenuHandler(landing, "OverviewButton", menu: "OverviewScreen");
+        MenuHandler(landing, "CampaignsButton", menu: "CampaignSelectScreen");
+        MenuHandler(landing, "StoreButton", menu: "StoreScreen");
+        MenuHandler(landing, "CreditsButton", menu: "CreditsScreen");
 
         OverviewScreen overview = Screen<OverviewScreen>("OverviewScreen");
         overview.ResearchTower = Add<MenuItemAnimator>("ResearchTower", overview);
@@ -92,6 +99,7 @@ public static class Scenes
         patrol.Step2_X = 0.5f;
         patrol.Step2_Y = 0.1f;
         Add<OverviewScreen_Tank>("Tank", overview);
+        MenuHandler(overview, "BackButton", back: true);
 
         CampaignSelectScreen campaigns = Screen<CampaignSelectScreen>("CampaignSelectScreen");
         campaigns.DragPanel = Add<UIDraggablePanel>("DragPanel", campaigns);
@@ -111,6 +119,8 @@ public static class Scenes
             campaigns.InfoPanels[i].MedalsLabel = Add<UILabel>("MedalsLabel", campaigns.InfoPanels[i]);
             button.InfoPanel = campaigns.InfoPanels[i].transform;
         }
+        // Back to landing by name: a LastMenu back would return to the calendar once that was opened.
+        MenuHandler(campaigns, "BackButton", menu: "LandingScreen");
 
         LevelSelectScreen levels = Screen<LevelSelectScreen>("LevelSelectScreen");
         levels.LevelButtons = Row<LevelSelectScreen_LevelButton>("LevelButton", 28, levels);
@@ -134,6 +144,9 @@ public static class Scenes
 
         LevelSelectPopup popup = Screen<LevelSelectPopup>("LevelSelectPopup");
         popup.PlayerSprite = Add<UISprite>("PlayerSprite", popup);
+        // Play starts the day (the level itself while nothing is unlocked); Close hides the popup.
+        MenuHandler(popup, "PlayButton").Tag = "0";
+        MenuHandler(popup, "CloseButton").Tag = "2";
 
         StoreScreen store = Screen<StoreScreen>("StoreScreen");
         store.DragPanel = Add<UIDraggablePanel>("DragPanel", store);
@@ -145,11 +158,14 @@ public static class Scenes
             item.ButtonHandler.StoreScreen = store;
         }
         store.BusyPopup = Add<MenuItemAnimator>("BusyPopup", store);
+        store.BusyPopup.Plus<UISprite>().spriteName = "StoreScreen_Popup_Busy";
         store.Salesman = Add<StoreScreen_Salesman>("Salesman", store);
+        MenuHandler(store, "BackButton", back: true);
 
         CreditsScreen credits = Screen<CreditsScreen>("CreditsScreen");
         credits.maxY = 2000f;
         credits.crawlSpeed = 40f;
+        MenuHandler(credits, "BackButton", back: true);
 
         UpgradeScreen upgrades = Screen<UpgradeScreen>("UpgradeScreen");
         upgrades.GenericInfoPanel = Add<UpgradeScreen_InfoPanel_Generic>("GenericInfoPanel", upgrades);
@@ -197,6 +213,7 @@ public static class Scenes
         upgrades.StorePopup.ImageButton.Plus<UpgradeScreen_StorePopupButtonHandler>().Tag = "buy";
         Add<UpgradeScreen_StorePopupButtonHandler>("CloseButton", upgrades.StorePopup).Tag = "close";
         upgrades.BusyPopup = Add<MenuItemAnimator>("BusyPopup", upgrades);
+        upgrades.BusyPopup.Plus<UISprite>().spriteName = "UpgradeScreen_PopUp_Busy";
         upgrades.BackButton = MenuHandler(upgrades, "BackButton", back: true).Plus<MenuItemAnimator>();
         upgrades.StoreButton = MenuHandler(upgrades, "StoreButton", menu: "StoreScreen").Plus<MenuItemAnimator>();
 
@@ -216,6 +233,7 @@ public static class Scenes
         SelectTeamUI ui = Add<SelectTeamUI>("SelectTeamUI");
         manager.selectTeamUI = ui;
         manager.ErrorPopup = ui.ErrorPopup = Add<MenuItemAnimator>("ErrorPopup", ui);
+        ui.ErrorPopup.Plus<UISprite>().spriteName = "SelectTeam_Popup_EmptyTeam";
         ui.MaxArmor = 1f;
         ui.MaxHealth = 500f;
         ui.MaxSpeed = 1f;

@@ -103,7 +103,7 @@ public class ComponentTests
         Play.ToMenu();
         Assert.Equal(1.3333333f / 1.5f, Camera.main.orthographicSize, 4);
         Assert.DoesNotContain(EngineRuntime.Log, l => l.Contains("Castle_Heal"));
-        Play.Do("press MenuButtonHandler Menu=OverviewScreen", "wait 2");
+        Play.Do("click OverviewButton", "wait 2");
         Transform patrol = Commands.Find("PatrolUnit").transform, tank = Commands.Find("Tank").transform;
         Transform head = Get<OverviewScreen_FatKid>("FatKid").HeadTransform;
         (float, float, float) before = (patrol.position.x, tank.position.x, head.localPosition.y);

@@ -25,7 +25,7 @@ public class MenuTests
     public void LandingPlayGoesToTeamSelect()
     {
         Play.ToMenu();
-        Play.Do("press LandingPageButtonHandler Tag=play", "wait 4");
+        Play.Do("click PlayButton", "wait 4");
         Assert.Equal("SelectTeamScene", EngineRuntime.CurrentScene);
     }
 
@@ -33,7 +33,7 @@ public class MenuTests
     public void MenuButtonsSwitchScreensSaveCampaignAndLevelAndBackReturns()
     {
         Play.ToMenu();
-        Play.Do("press MenuButtonHandler Menu=OverviewScreen", "wait 3");
+        Play.Do("click OverviewButton", "wait 3");
         Play.Do("press MenuButtonHandler Menu=LevelSelectScreen Campaign=1 Level=3", "wait 3");
         Assert.Contains("sprite LevelSelectBackgroundSprite: LevelCalendar_Calendar_Summer", Play.Screen());
         Assert.Equal(("1", "3"), (Play.Saved().CurrentCampaign, Play.Saved().CurrentLevel));
@@ -47,11 +47,11 @@ public class MenuTests
     {
         Play.ToMenu();
         Play.Do("press LandingPageButtonHandler Tag=unlockall");
-        Play.Do("press LandingPageButtonHandler Tag=wipeall", "alert No", "wait 1");
-        Play.Do("press LandingPageButtonHandler Tag=wipeall", "alert \"Yes, delete it!\"", "alert No", "wait 1");
+        Play.Do("click ResetButton", "alert No", "wait 1");
+        Play.Do("click ResetButton", "alert \"Yes, delete it!\"", "alert No", "wait 1");
         Assert.Equal(87, Play.Saved().LastLevelUnlocked);
         GameObject oldManager = GameObject.Find("MenuManager");
-        Play.Do("press LandingPageButtonHandler Tag=wipeall", "alert \"Yes, delete it!\"", "alert \"Yes, I'm sure!\"", "wait 6");
+        Play.Do("click ResetButton", "alert \"Yes, delete it!\"", "alert \"Yes, I'm sure!\"", "wait 6");
         Assert.True(oldManager == null);
         Assert.Equal(0, GameObject.Find("MenuManager").GetComponent<MenuManager>().GameSaveContainer.ActiveSave().LastLevelUnlocked);
         Assert.Equal(0, Play.Saved().LastLevelUnlocked);
@@ -103,7 +103,7 @@ public class MenuTests
             save.AddUpgrade("Upgrade_Castle_lvl2");
             save.AddUpgrade("Unlock_HeavyCalvary");
         });
-        Play.Do("press MenuButtonHandler Menu=OverviewScreen", "wait 3");
+        Play.Do("click OverviewButton", "wait 3");
         var screen = Play.Screen();
         Assert.Contains("label MarbleLabel: 7", screen);
         Assert.Contains("label MegaMarbleLabel: 2", screen);
@@ -122,7 +122,7 @@ public class MenuTests
             save.AddMedal(0, 2);
             save.AddMedal(5, 0);
         });
-        Play.Do("press MenuButtonHandler Menu=CampaignSelectScreen", "wait 2");
+        Play.Do("click CampaignsButton", "wait 2");
         Assert.True(Play.Saved().HasCampaign("1"));
         Assert.Equal(1f, Get<UISprite>("CampaignButton1/LockSprite").alpha);
         Assert.Equal(Vector3.zero, Commands.Find("CampaignButton1/InfoPanel").transform.localScale);
@@ -161,7 +161,7 @@ public class MenuTests
         Assert.Contains("sprite AchievementBar1: AchievementBar1_on", screen);
         Assert.False(Get<MenuButtonHandler>("LevelButton1/Image Button").Active);
 
-        Play.Do("press MenuButtonHandler Tag=2", "wait 2");
+        Play.Do("click CloseButton", "wait 2");
         Assert.DoesNotContain(Play.Screen(), l => l.StartsWith("label TitleLabel"));
         Assert.True(Get<MenuButtonHandler>("LevelButton1/Image Button").Active);
     }
@@ -171,12 +171,12 @@ public class MenuTests
     {
         Play.ToMenu();
         Play.Do("press MenuButtonHandler Menu=LevelSelectScreen", "wait 3", "click LevelButton0/Image Button", "wait 2");
-        Play.Do("press MenuButtonHandler Tag=0", "wait 5");
+        Play.Do("click PlayButton", "wait 5");
         Assert.Equal("LevelScene", EngineRuntime.CurrentScene);
 
         ToMenuWith(save => save.LastLevelUnlocked = 1);
         Play.Do("press MenuButtonHandler Menu=LevelSelectScreen", "wait 3", "click LevelButton1/Image Button", "wait 2");
-        Play.Do("press MenuButtonHandler Tag=0", "wait 5");
+        Play.Do("click PlayButton", "wait 5");
         Assert.Equal("SelectTeamScene", EngineRuntime.CurrentScene);
     }
 
@@ -184,7 +184,7 @@ public class MenuTests
     public void CreditsScrollAfterTheScreenComesIn()
     {
         Play.ToMenu();
-        Play.Do("press MenuButtonHandler Menu=CreditsScreen", "wait 2");
+        Play.Do("click CreditsButton", "wait 2");
         Transform panel = Commands.Find("CreditsScreen/Panel").transform;
         Assert.Equal(0f, panel.localPosition.y);
         Play.Do("wait 2");
@@ -195,7 +195,7 @@ public class MenuTests
     public void MenuLoadsAreThrottledForHalfASecondAndIgnoredWhileAScreenIsBusy()
     {
         Play.ToMenu();
-        Play.Do("press MenuButtonHandler Menu=OverviewScreen", "press MenuButtonHandler Menu=CreditsScreen", "wait 3");
+        Play.Do("click OverviewButton", "click CreditsButton", "wait 3");
         Assert.Equal("OverviewScreen", MenuManager.CurrentMenu);
 
         GameObject.Find("StoreScreen").GetComponent<MenuScreen>().IsBusy = true;

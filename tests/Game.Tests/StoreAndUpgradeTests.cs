@@ -14,7 +14,8 @@ public class StoreAndUpgradeTests
         GameSaveContainer saves = GameSaveContainer.Load();
         edit?.Invoke(saves.ActiveSave());
         saves.Save();
-        Play.Do("wait 1", "send PreRootObject Go", "wait 6", "press MenuButtonHandler Menu=" + menu, "wait 3");
+        string open = menu == "StoreScreen" ? "click StoreButton" : "press MenuButtonHandler Menu=" + menu;
+        Play.Do("wait 1", "send PreRootObject Go", "wait 6", open, "wait 3");
     }
 
     static UpgradeScreen Upgrades => GameObject.Find("UpgradeScreen").GetComponent<UpgradeScreen>();
@@ -57,7 +58,7 @@ public class StoreAndUpgradeTests
         Assert.Equal("true", PlayerPrefs.GetString("DidPurchaseIAP"));
         Assert.Contains("label MegaMarbleLabel: 500", Play.Screen());
 
-        Play.Do("press MenuButtonHandler Menu=LandingScreen", "wait 3", "press MenuButtonHandler Menu=StoreScreen", "wait 3");
+        Play.Do("click BackButton", "wait 3", "click StoreButton", "wait 3");
         Play.Do("click ItemButton1/Button", "wait 3");
         Assert.StartsWith("alert In-app purchase failed", Play.Screen().Last());
         Assert.Equal((0, 500), (Play.Saved().Marbles, Play.Saved().MegaMarbles));

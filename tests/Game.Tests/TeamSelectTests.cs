@@ -19,7 +19,7 @@ public class TeamSelectTests
         }
         edit(save);
         saves.Save();
-        Play.Do("wait 1", "send PreRootObject Go", "wait 6", "press LandingPageButtonHandler Tag=play", "wait 5");
+        Play.Do("wait 1", "send PreRootObject Go", "wait 6", "click PlayButton", "wait 5");
         Assert.Equal("SelectTeamScene", EngineRuntime.CurrentScene);
     }
 
@@ -106,7 +106,7 @@ public class TeamSelectTests
         ToTeamSelect(save => { });
         Play.Do("click BackButton", "wait 5");
         Assert.Equal(("Menu", "LevelSelectScreen"), (EngineRuntime.CurrentScene, MenuManager.CurrentMenu));
-        Play.Do("click LevelButton2/Image Button", "wait 2", "press MenuButtonHandler Tag=0", "wait 5");
+        Play.Do("click LevelButton2/Image Button", "wait 2", "click PlayButton", "wait 5");
         Assert.Equal("SelectTeamScene", EngineRuntime.CurrentScene);
         Assert.Contains("label LevelTitleLabel: Spring day 3", Play.Screen());
 
