@@ -234,6 +234,9 @@ public static class Scenes
         manager.selectTeamUI = ui;
         manager.ErrorPopup = ui.ErrorPopup = Add<MenuItemAnimator>("ErrorPopup", ui);
         ui.ErrorPopup.Plus<UISprite>().spriteName = "SelectTeam_Popup_EmptyTeam";
+        // Nothing in the code hides the error popup: it hides itself after a while.
+        ui.ErrorPopup.autoHide = true;
+        ui.ErrorPopup.autoHideDelay = 2f;
         ui.MaxArmor = 1f;
         ui.MaxHealth = 500f;
         ui.MaxSpeed = 1f;
