@@ -139,7 +139,8 @@ public static class Commands
     /// <summary>
     /// What is on screen, in hierarchy order: each active object whose world scale is not (nearly)
     /// zero carrying an enabled label ("label name: text"), sprite ("sprite name: spriteName") or text
-    /// mesh ("text name: text") with alpha above 0 and something to draw, then the open alert.
+    /// mesh ("text name: text") with alpha above 0 (0.001 for a text mesh, where a fade stops) and
+    /// something to draw, then the open alert.
     /// </summary>
     public static List<string> Screen()
     {
@@ -161,7 +162,7 @@ public static class Commands
                 lines.Add("sprite " + go.name + ": " + sprite.spriteName);
             }
             tk2dTextMesh mesh = go.GetComponent<tk2dTextMesh>();
-            if (mesh != null && mesh.enabled && mesh.color.a > 0f && !string.IsNullOrEmpty(mesh.text))
+            if (mesh != null && mesh.enabled && mesh.color.a > 0.001f && !string.IsNullOrEmpty(mesh.text))
             {
                 lines.Add("text " + go.name + ": " + mesh.text);
             }
