@@ -57,9 +57,12 @@ public class UpgradeScreen_InfoPanel_Castle : MonoBehaviour {
             CastleSprite.spriteName = "UpgradeScreen_Tower" + gameSaveContainer.ActiveSave().GetCastleLevel();
 
             CostLabel.alpha = 1;
+            BuyLabel.alpha = 1;
+            LeftLabel.alpha = 1;
             RightLabel.alpha = 1;
             HealthLabelStart.alpha = 1;
             HealthLabelFinish.alpha = 1;
+            MarbleSprite.alpha = 1;
 
             ImageButton.gameObject.SetActiveRecursively(true);
             
@@ -126,7 +129,7 @@ public class UpgradeScreen_InfoPanel_Castle : MonoBehaviour {
             }
             else if (upgrade.IAPCost != string.Empty)
             {
-                CostLabel.text = string.Empty + upgrade.MegaMarbleCost;
+                CostLabel.text = string.Empty + upgrade.IAPCost;
                 MarbleSprite.spriteName = "cash_icon";
                 MarbleSprite.MakePixelPerfect();
                 MarbleSprite.alpha = 0f;

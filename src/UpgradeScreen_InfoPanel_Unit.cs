@@ -114,6 +114,8 @@ public class UpgradeScreen_InfoPanel_Unit : MonoBehaviour {
             if (upgrade != null)
             {
                 CostLabel.alpha = 1;
+                BuyLabel.alpha = 1;
+                LeftLabel.alpha = 1;
                 RightLabel.alpha = 1;
                 HealthLabelStart.alpha = 1;
                 HealthLabelFinish.alpha = 1;
@@ -123,6 +125,7 @@ public class UpgradeScreen_InfoPanel_Unit : MonoBehaviour {
                     spr.alpha = 1;
                 HealthSprite.alpha = 1;
                 DamageSprite.alpha = 1;
+                MarbleSprite.alpha = 1;
 
                 // Puts the finish labels back at x = 53 and x = -101, because the maxed layout
                 // moves them to 40 and -140.
@@ -199,7 +202,7 @@ public class UpgradeScreen_InfoPanel_Unit : MonoBehaviour {
                 }
                 else if (upgrade.IAPCost != string.Empty)
                 {
-                    CostLabel.text = string.Empty + upgrade.MegaMarbleCost;
+                    CostLabel.text = string.Empty + upgrade.IAPCost;
                     MarbleSprite.spriteName = "cash_icon";
                     MarbleSprite.MakePixelPerfect();
                     MarbleSprite.alpha = 0f;
@@ -228,7 +231,7 @@ public class UpgradeScreen_InfoPanel_Unit : MonoBehaviour {
                 MarbleSprite.alpha = 0;
 
                 HealthLabelFinish.text = string.Empty + gu.Health;
-                DamageLabelFinish.text = string.Empty + gu.Damage;
+                DamageLabelFinish.text = string.Empty + (groundUnitType == GroundUnitType.Healer ? gu.HealEffect : gu.Damage);
                 // With no upgrade, the start labels and arrows are hidden, so the finish labels
                 // shift left to x = 40 and x = -140.
                 HealthLabelFinish.transform.localPosition = new Vector3(40, HealthLabelStart.transform.localPosition.y, HealthLabelStart.transform.localPosition.z);

@@ -81,6 +81,7 @@ public class UpgradeScreen_UpgradeButton : MonoBehaviour {
 			CostLabel.text = string.Empty + marbleCost;
 			BuyLabel.text = "Buy upgrade!";
 			CostSprite.alpha = 1f;
+			MarbleSprite.alpha = 1f;
 			MarbleSprite.spriteName = "marble_icon";
 			MarbleSprite.MakePixelPerfect();
 			if (gameSaveContainer.ActiveSave().Marbles >= marbleCost) {
@@ -96,6 +97,7 @@ public class UpgradeScreen_UpgradeButton : MonoBehaviour {
 			CostLabel.text = string.Empty + megaMarbleCost;
 			BuyLabel.text = "Buy upgrade!";
 			CostSprite.alpha = 1f;
+			MarbleSprite.alpha = 1f;
 			MarbleSprite.spriteName = "megamarble_icon";
 			MarbleSprite.MakePixelPerfect();
 			if (gameSaveContainer.ActiveSave().MegaMarbles >= megaMarbleCost) {

@@ -145,6 +145,23 @@ public class StoreAndUpgradeTests
     }
 
     [Fact]
+    public void AMaxedHealerShowsItsHealEffectAndTheNextUnitPanelShowsItsBuyTextDetailAndIcon()
+    {
+        ToScreen("UpgradeScreen", save =>
+        {
+            save.LastLevelUnlocked = 60;
+            foreach (string id in new[] { "Unlock_Healer", "Upgrade_FriendHealer_lvl2", "Upgrade_FriendHealer_lvl3" })
+                save.AddUpgrade(id);
+        });
+        ClickTab(UpgradeScreen_ItemButtonType.Unit, GroundUnitType.Healer);
+        Assert.Contains("label DamageLabelFinish: 30", Play.Screen());
+
+        ClickTab(UpgradeScreen_ItemButtonType.Unit, GroundUnitType.Player);
+        var panel = Upgrades.UnitInfoPanel;
+        Assert.Equal((1f, 1f, 1f), (panel.BuyLabel.alpha, panel.LeftLabel.alpha, panel.MarbleSprite.alpha));
+    }
+
+    [Fact]
     public void UpgradesRulesLevelPrerequisiteSpendingFreeUnlocksAndNewFlags()
     {
         Play.Start();
