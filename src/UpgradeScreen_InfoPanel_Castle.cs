@@ -129,7 +129,7 @@ public class UpgradeScreen_InfoPanel_Castle : MonoBehaviour {
             }
             else if (upgrade.IAPCost != string.Empty)
             {
-                CostLabel.text = string.Empty + upgrade.IAPCost;
+                CostLabel.text = string.Empty + upgrade.MegaMarbleCost;
                 MarbleSprite.spriteName = "cash_icon";
                 MarbleSprite.MakePixelPerfect();
                 MarbleSprite.alpha = 0f;
