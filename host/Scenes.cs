@@ -577,6 +577,7 @@ public static class Scenes
     {
         NotificationPopup popup = Add<NotificationPopup>(name, parent);
         popup.menuItemAnimator = popup.Plus<MenuItemAnimator>();
+        (popup.SubLabel = Add<UILabel>("SubLabel", popup)).text = "Tap to continue";
         popup.GroundUnitType = unit;
         popup.SpecialAttackType = perk;
         popup.UnlocksAfterLevel = level;

@@ -316,6 +316,8 @@ public class LevelSelectPopup : MenuScreen
 			WeatherLabel.text = string.Empty;
 			WeatherSprite.alpha = 0;
 		}
+		
+		Destroy(g);
 	}
 
 	public override float Hide()

@@ -136,7 +136,7 @@ public class LevelSelectScreen_LevelButton : MonoBehaviour {
                 PlayerSprite.spriteName = "LevelCalendar_Character_Boss1";
                 PlayerSprite.transform.localPosition = new Vector3(0.0f, 0.5f, 0.0f);
                 PlayerSprite.MakePixelPerfect();
-                PlayerSprite.alpha = 0.0f;
+                PlayerSprite.alpha = 1.0f;
 
                 ImageButton.normalSprite = "LevelCalendar_LevelIcon_0";
                 ImageButton.hoverSprite = "LevelCalendar_LevelIcon_0";

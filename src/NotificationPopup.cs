@@ -36,7 +36,7 @@ public class NotificationPopup : MonoBehaviour {
     {
         IsVisible = true;
         if(ShouldShowSubLabel)
-            SubLabel.alpha = 0f;
+            SubLabel.alpha = 1f;
         else
             SubLabel.alpha = 0f;
 

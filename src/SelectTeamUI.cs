@@ -324,7 +324,7 @@ public class SelectTeamUI : MonoBehaviour {
 			
 			// When there are no perks to choose, Next goes straight to play instead of the perk
 			// page.
-			if (gameSaveContainer.ActiveSave().GetMaxTeamSize() == 0  || upgrades.GetAvailableSpecialAttacks(gameSaveContainer).Length == 0) 
+			if (gameSaveContainer.ActiveSave().GetMaxSpecialAttacksSize() == 0  || upgrades.GetAvailableSpecialAttacks(gameSaveContainer).Length == 0) 
 			{
 				NextButton.normalSprite = "play_button";
 				NextButton.pressedSprite = "play_button";
@@ -511,13 +511,15 @@ public class SelectTeamUI : MonoBehaviour {
 		
 		// The armor change is scaled by 100 and floored, so tiny float differences below 0.01
 		// count as no change. For example, Armor 0.35 and CoreArmor 0.30 give 5, which turns the
-		// label green. A negative result turns it red.
+		// label green. A negative result turns it red, and no change white.
 		int armorDifference = (int)Mathf.Floor((instantiatedSynapse.Armor - instantiatedSynapse.CoreArmor) * 100);
 		
 		if (armorDifference > 0) {
 			UnitDisplay_ArmorLabel.color = new Color(0f, 1f, 0f, 1f);
 		} else if (armorDifference < 0) {
 			UnitDisplay_ArmorLabel.color = new Color(1f, 0f, 0f, 1f);
+		} else {
+			UnitDisplay_ArmorLabel.color = new Color(1f, 1f, 1f, 1f);
 		}
 		
 		if (instantiatedSynapse.GroundUnitType == GroundUnitType.Healer) {
@@ -554,9 +556,9 @@ public class SelectTeamUI : MonoBehaviour {
 
 		UnitDisplay_CostLabel.text = "" + instantiatedSynapse.Cost;
 
-		// For example, CoreHealth 100, Health 120 and RegenerationRate 2 give "100+20[+2]". The
-		// bracketed part appears only when regeneration is non-zero.
-		UnitDisplay_HealthLabel.text = "" + (int)instantiatedSynapse.CoreHealth + (instantiatedSynapse.CoreHealth == instantiatedSynapse.Health ? string.Empty : "+" + (int)(instantiatedSynapse.Health - instantiatedSynapse.CoreHealth)) + (instantiatedSynapse.RegenerationRate == 0 ? string.Empty : "[+" + (int)instantiatedSynapse.RegenerationRate + "]");
+		// For example, CoreHealth 100, Health 120 and RegenerationRate 2 give "100+20[+2]", and
+		// Health 90 gives "100-10". The bracketed part appears only when regeneration is non-zero.
+		UnitDisplay_HealthLabel.text = "" + (int)instantiatedSynapse.CoreHealth + (instantiatedSynapse.CoreHealth == instantiatedSynapse.Health ? string.Empty : (instantiatedSynapse.Health > instantiatedSynapse.CoreHealth ? "+" : string.Empty) + (int)(instantiatedSynapse.Health - instantiatedSynapse.CoreHealth)) + (instantiatedSynapse.RegenerationRate == 0 ? string.Empty : "[+" + (int)instantiatedSynapse.RegenerationRate + "]");
 		UnitDisplay_HealthSlider.sliderValue = instantiatedSynapse.Health / MaxHealth;
 		
 		// A MaxCount of 0 or less means no cap, so the label is left empty.

@@ -30,7 +30,7 @@ public class SelectTeamUI_SpecialAttackButton : MonoBehaviour {
 	
 	/// <summary>
 	/// A negative count means the attack has unlimited uses, so the cost panel and count text are
-	/// hidden. Zero or more is shown as a number.
+	/// hidden and the infinity sprite shown. Zero or more is shown as a number.
 	/// </summary>
 	public void SetType(SpecialAttackType type, int count)
 	{
@@ -43,7 +43,7 @@ public class SelectTeamUI_SpecialAttackButton : MonoBehaviour {
 		if(count < 0) // Infinite count
 		{
 			CostPanel.alpha = 0;
-			InfinitySprite.alpha = 0;
+			InfinitySprite.alpha = 1;
 			
 			
 			CountLabel.text = string.Empty;

@@ -16,10 +16,11 @@ public class StoreScreen_Salesman : MonoBehaviour {
 	}
 	
     /// <summary>
-    /// Every call starts a new _Animate coroutine, whether or not one is already running.
+    /// Every call stops any earlier _Animate or _Deactivate run, then starts a new _Animate coroutine.
     /// </summary>
     public void Activate()
     {
+        StopAllCoroutines();
         StartCoroutine(_Animate());
         IsActive = true;
     }

@@ -75,12 +75,6 @@ public class TutorialPopup : MonoBehaviour
 
 	private void Update()
 	{
-		// With ShouldSlideIn set, Update returns at once, so that pop-up never counts down, fades
-		// or destroys itself.
-		if (ShouldSlideIn)
-		{
-			return;
-		}
 		if (LevelManager.IsPaused)
 		{
 			return;
@@ -190,9 +184,9 @@ public class TutorialPopup : MonoBehaviour
 				TextLabel.alpha = num2;
 				if (MoveArrowsOn)
 				{
-					// Max keeps move arrows from brightening while the main sprite fades out.
-					LeftMoveArrow.alpha = Mathf.Max(num2, LeftMoveArrow.alpha);
-					RightMoveArrow.alpha = Mathf.Max(num2, RightMoveArrow.alpha);
+					// Min keeps move arrows from brightening while the main sprite fades out.
+					LeftMoveArrow.alpha = Mathf.Min(num2, LeftMoveArrow.alpha);
+					RightMoveArrow.alpha = Mathf.Min(num2, RightMoveArrow.alpha);
 				}
 				return;
 			}
@@ -201,7 +195,7 @@ public class TutorialPopup : MonoBehaviour
 		{
 			if (ShouldSlideIn)
 			{
-				transform.position = Vector3.Lerp(transform.position, initialPosition, Time.deltaTime);
+				transform.localPosition = Vector3.Lerp(transform.localPosition, initialPosition + StartPosition, Time.deltaTime);
 			}
 			if (Vector3.Distance(transform.localPosition, initialPosition + StartPosition) > 0.01f)
 			{

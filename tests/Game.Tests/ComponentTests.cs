@@ -70,6 +70,29 @@ public class ComponentTests
     }
 
     /// <summary>
+    /// A tutorial set to slide in waits offset by StartPosition, joins the UI, fades, slides back out
+    /// and goes; the popup for the friend the first win unlocks shows its sub label.
+    /// </summary>
+    [Fact]
+    public void ASlideInTutorialGoesAndTheNewFriendPopupShowsItsSubLabel()
+    {
+        Play.Start("LevelScene");
+        TutorialPopup tutorial = ((GameObject)Object.Instantiate(Resources.Load("Tutorials/Move"))).GetComponent<TutorialPopup>();
+        (tutorial.ShouldSlideIn, tutorial.StartPosition) = (true, new Vector3(0f, -1f, 0f));
+        Play.Do("wait 1");
+        Assert.Equal(new Vector3(0f, -1f, 0f), tutorial.transform.localPosition);
+        Play.Do("wait 9");
+        Assert.Equal("UI Root (2D)", tutorial.transform.parent.name);
+        Play.Do("wait 12");
+        Assert.True(tutorial == null);
+
+        GameObject.Find("FoeCastle").GetComponent<Castle>().TakeDamage(null, 1e6f);
+        Play.Do("wait 5", "touch 100 100", "wait 0.2", "release", "wait 2");
+        Assert.Contains("label SubLabel: Tap to continue", Play.Screen());
+        Assert.Empty(Play.Errors());
+    }
+
+    /// <summary>
     /// Winning level 0 the first time: the win tutorial, then the popup for the friend it unlocks,
     /// each closed by a touch, then the result screen.
     /// </summary>
