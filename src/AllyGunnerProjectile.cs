@@ -88,6 +88,12 @@ public class AllyGunnerProjectile : MonoBehaviour {
 				}
 			}
 		}
+		// The target is gone: play the impact and remove the projectile.
+		else
+		{
+			transform.Find("AnimatedSprite").GetComponent<tk2dAnimatedSprite>().Play("impact");
+			StartCoroutine( Cleanup() );
+		}
 	}
 
 	private IEnumerator Cleanup()

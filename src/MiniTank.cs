@@ -227,13 +227,13 @@ public class MiniTank : GroundUnit {
 	}
 
 	/// <summary>
-	/// Dims the tank by scaling RGB with a and keeping alpha at 1. For example, 0.3 gives a grey at
-	/// 30% brightness.
+	/// Dims the tank by scaling RGB with a and keeping alpha at 1 (the hidden lid keeps its 0). For
+	/// example, 0.3 gives a grey at 30% brightness.
 	/// </summary>
 	public void SetColor(float a) {
 		wheelsSprite.color = new Color(a, a, a, 1.0f);
 		cannonSprite.color = new Color(a, a, a, 1.0f);
 		baseSprite.color = new Color(a, a, a, 1.0f);
-		lidSprite.color = new Color(a, a, a, 1.0f);
+		lidSprite.color = new Color(a, a, a, lidSprite.color.a);
 	}
 }

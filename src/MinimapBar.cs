@@ -73,7 +73,7 @@ public class MinimapBar : MonoBehaviour {
           
             // The living hero's icon copies the sign of its unit's x scale, so it faces
             // the same way.
-            if (icon.unit.Team == Team.Friend && icon.unit.GroundUnitType == GroundUnitType.Player)
+            if (icon.unit.Team == Team.Friend && icon.unit.GroundUnitType == GroundUnitType.Player && icon.unit.GroundUnitState != GroundUnitState.Dead)
             {
                 if (icon.unit.transform.localScale.x < 0f && icon.sprite.transform.localScale.x > 0f)
                 {
@@ -112,6 +112,7 @@ public class MinimapBar : MonoBehaviour {
             {
                 Destroy(((_MinimapIcon)MinimapIcons[u]).sprite.gameObject);
                 MinimapIcons.Remove(MinimapIcons[u]);
+                u--;
             }
         }
 

@@ -94,8 +94,8 @@ public class NoTargetProjectile : MonoBehaviour {
 			yield return new WaitForSeconds(0.1f);
 		}
 		
-		// The collider may have been destroyed during the wait.
-		if(other == null) {
+		// Another hit may have ended the projectile, or the collider been destroyed, during the wait.
+		if(IsDead || other == null) {
 			yield break;
 		}
 		

@@ -67,12 +67,11 @@ public class PlayerController : GroundUnit_old {
 		else if(slingshotTarget != null) {
 			if(IsUnitInSlingshotAttackRange(slingshotTarget)) {
 				if(slingshotTarget.transform.position.x < transform.position.x) {
-					// Mirrors the whole transform while other branches mirror only the sprite, so
-					// the two scales can combine.
-					transform.localScale = new Vector3(-1, 1, 1);
+					// Mirrors only the sprite, as the other branches do.
+					sprite.transform.localScale = new Vector3(-1, 1, 1);
 				}
 				else {
-					transform.localScale = new Vector3(1, 1, 1);
+					sprite.transform.localScale = new Vector3(1, 1, 1);
 				}
 				if(slingshotDamageCooldownAcc <= 0f) {
 					SlingshotAttack();

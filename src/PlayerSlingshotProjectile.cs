@@ -86,6 +86,12 @@ public class PlayerSlingshotProjectile : MonoBehaviour {
 				}
 			}
 		}
+		// The target is gone: play the impact and remove the projectile.
+		else
+		{
+			transform.Find("AnimatedSprite").GetComponent<tk2dAnimatedSprite>().Play("impact");
+			StartCoroutine( Cleanup() );
+		}
 	}
 
 	private IEnumerator Cleanup()

@@ -104,7 +104,7 @@ public class Tank : GroundUnit
 		// for its first 10 seconds, then stays hidden.
 		if(isDead){
 			deadDurationTimer += Time.deltaTime;
-			if(deadDurationTimer < 10f){
+			if(minimapBar && deadDurationTimer < 10f){
 				// The alert shows only left of x = 3.7 and more than 2.5 units from the main
 				// camera. At x = 0 with the camera at 3, it shows.
 				if(transform.position.x < 3.7f){
@@ -117,12 +117,12 @@ public class Tank : GroundUnit
 				else
 					minimapBar.ShowTankCam(false);
 			}
-			else
+			else if(minimapBar)
 				minimapBar.ShowTankCam(false);
 			
 			return;
 		}
-		else{
+		else if(minimapBar){
 			if(transform.position.x < 3.7f){
 				if(Mathf.Abs(transform.position.x- Camera.mainCamera.transform.position.x) > 2.5f){
 					minimapBar.ShowTankCam(true);

@@ -19,7 +19,7 @@ public class UnitUI : MonoBehaviour {
 	void Start()
 	{
 		// The bar sits a tiny bit closer than its background on Z, so it draws on top.
-		healthBar.transform.position = new Vector3(healthBar.transform.position.x, healthBar.transform.position.y, healthBarBG.transform.position.z - 0.000000001f);
+		healthBar.transform.position = new Vector3(healthBar.transform.position.x, healthBar.transform.position.y, healthBarBG.transform.position.z - 0.0001f);
 	}
 
 	void Update()

@@ -66,4 +66,21 @@ public class CombatPartsTests
         go.AddComponent<BoxCollider>().size = new Vector3(width, 0.2f, 1f);
         return go;
     }
+
+    /// <summary>Two foe units walk into a shot while its delay runs: it hits only one of them.</summary>
+    [Fact]
+    public void AShotWhoseDelayRunsHitsOnlyOneOfTwoUnitsInIt()
+    {
+        Play.Start();
+        GroundUnit one = Box(new GameObject("Bully0"), 0f, 0.2f).AddComponent<GroundUnit>();
+        GroundUnit two = Box(new GameObject("Bully1"), 0.05f, 0.2f).AddComponent<GroundUnit>();
+        one.Team = two.Team = Team.Foe;
+        one.Health = two.Health = 100f;
+        NoTargetProjectile shot = ((GameObject)Object.Instantiate(Resources.Load("Projectiles/NoTargetProjectile"))).GetComponent<NoTargetProjectile>();
+        shot.transform.position = new Vector3(0f, -0.1f, 0f);
+        (shot.Team, shot.Damage, shot.Delay) = (Team.Friend, 30f, 0.5f);
+        Play.Do("wait 1");
+        Assert.Equal(170f, one.Health + two.Health);
+        Assert.Empty(Play.Errors());
+    }
 }

@@ -334,10 +334,12 @@ public class ComponentTests
         return unit;
     }
 
-    /// <summary>A projectile template as a prefab holds it (it waits for a target).</summary>
+    /// <summary>A projectile template as a prefab holds it: kept off (under an inactive holder), so only its copies run.</summary>
     static Transform Shot<T>() where T : Component
     {
-        GameObject go = new GameObject(typeof(T).Name);
+        GameObject go = new GameObject(typeof(T).Name), holder = new GameObject("Prefabs");
+        holder.active = false;
+        go.transform.parent = holder.transform;
         new GameObject("AnimatedSprite").AddComponent<tk2dAnimatedSprite>().transform.parent = go.transform;
         return go.AddComponent<T>().transform;
     }
@@ -347,5 +349,52 @@ public class ComponentTests
         go.transform.position = new Vector3(x, 0f, 0f);
         go.AddComponent<BoxCollider>().size = new Vector3(width, height, 10f);
         return go;
+    }
+
+    /// <summary>
+    /// The older units' shots (the hero's slingshot at a foe on its left, a gunner's, a grenadier's)
+    /// play their impact and go when their target is destroyed in flight; the idle hero then faces right.
+    /// </summary>
+    [Fact]
+    public void OldStyleShotsGoWhenTheirTargetIsDestroyedAndTheIdleHeroFacesRight()
+    {
+        Play.Start();
+        Object.Instantiate(Resources.Load("Locations/Playground_Day"));
+        AllyGunner gunner = OldUnit<AllyGunner>("Gunner", -0.25f, Team.Friend, 1f);
+        gunner.ProjectilePrefab = Shot<AllyGunnerProjectile>();
+        EnemyGrenadier grenadier = OldUnit<EnemyGrenadier>("Grenadier", 0.25f, Team.Foe, 0.6f);
+        grenadier.ChargeDirection = MovementDirection.Left;
+        grenadier.ProjectilePrefab = Shot<EnemyGrenadierProjectile>();
+        PlayerController hero = OldUnit<PlayerController>("Hero", 1f, Team.Friend, 0.3f);
+        hero.ChargeDirection = MovementDirection.Left;
+        hero.ProjectilePrefab = Shot<PlayerSlingshotProjectile>();
+        hero.healthBar = new GameObject("HealthBar").AddComponent<UISlider>();
+        Play.Do("wait 0.5");
+        Assert.Equal(3, EngineRuntime.AllObjects.Count(go => go.name.EndsWith("Projectile(Clone)")));
+        Object.Destroy(gunner.gameObject);
+        Object.Destroy(grenadier.gameObject);
+        Play.Do("wait 1.5");
+        Assert.DoesNotContain(EngineRuntime.AllObjects, go => go.name.EndsWith("Projectile(Clone)"));
+        Assert.Equal((1f, 1f), (hero.transform.localScale.x, hero.transform.Find("AnimatedSprite").localScale.x));
+        Assert.Empty(Play.Errors());
+    }
+
+    /// <summary>
+    /// The tank boss in a scene with no minimap drives on all the same; a unit's health bar draws
+    /// in front of its background.
+    /// </summary>
+    [Fact]
+    public void ATankWithNoMinimapDrivesAndAUnitsHealthBarDrawsOverItsBackground()
+    {
+        Play.Start();
+        Object.Instantiate(Resources.Load("Locations/Playground_Day"));
+        Tank tank = ((GameObject)Object.Instantiate(Resources.Load("Units/FoeTank"))).GetComponent<Tank>();
+        tank.transform.position = new Vector3(1.5f, 0f, 0f);
+        tank.Initialize(0f, 1, LevelAtmosphere.None, LevelSetting.Day, GameSaveContainer.Load());
+        Play.Do("wait 2");
+        Assert.True(tank.transform.position.x < 1.5f);
+        UnitUI ui = tank.UnitUI;
+        Assert.True(ui.healthBar.transform.position.z < ui.healthBarBG.transform.position.z);
+        Assert.Empty(Play.Errors());
     }
 }
