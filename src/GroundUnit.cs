@@ -1151,7 +1151,9 @@ public class GroundUnit : MonoBehaviour
         }
         else if (transform.position.x > MinimumActiveX && transform.position.x < MaximumActiveX)
         {
-            // kill the unit to prevent the hero from building on the enemy's turf
+            // kill the unit to prevent the hero from building on the enemy's turf; its armor is
+            // dropped first so that the blow is always fatal
+            Armor = 0;
             TakeDamage(null, Health, 0, 0);
         }
     }
@@ -1641,7 +1643,8 @@ public class GroundUnit : MonoBehaviour
                 return 0;
             
             // Otherwise, it restored only so much of the delay.
-            delay += DebuffDelay;
+            delay = -DebuffDelay;
+            DebuffDelay = 0;
         }
         
         InspireDelay += delay;
@@ -1678,7 +1681,8 @@ public class GroundUnit : MonoBehaviour
             }
 
             // Otherwise, it restored only so much of the delay.
-            delay += InspireDelay;
+            delay = -InspireDelay;
+            InspireDelay = 0;
         }
 
         // Adjust delay based on the attacker and the target.

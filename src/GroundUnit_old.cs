@@ -78,13 +78,12 @@ public class GroundUnit_old : MonoBehaviour {
 			target = null;
 			// retreat when beaten
 			if(ChargeDirection == MovementDirection.Right) {
-				// Flips only the sprite child, unlike the attack and walk branches, which flip the
-				// whole transform.
-				sprite.transform.localScale = new Vector3(-1, 1, 1);
+				// Flips the whole transform, as the attack and walk branches do.
+				transform.localScale = new Vector3(-1, 1, 1);
 				transform.position += new Vector3(-RunSpeed * Time.deltaTime, 0f, 0f);
 			}
 			else {
-				sprite.transform.localScale = new Vector3(1, 1, 1);
+				transform.localScale = new Vector3(1, 1, 1);
 				transform.position += new Vector3(RunSpeed * Time.deltaTime, 0f, 0f);
 			}
 			if(sprite.clipId != sprite.GetClipIdByName("walk")) {

@@ -95,7 +95,7 @@ public class LevelManager : MonoBehaviour
         levelConfig = ((GameObject)GameObject.Instantiate(Resources.Load("Config/Levels/Level" + LevelID))).GetComponent<LevelConfig>();
 
         // Second, load the location resource
-        var World = GameObject.Instantiate(Resources.Load("Locations/" + levelConfig.Location + "_" + levelConfig.Setting)) as Transform;
+        var World = ((GameObject)GameObject.Instantiate(Resources.Load("Locations/" + levelConfig.Location + "_" + levelConfig.Setting))).transform;
         // Yields a frame after the location loads so its objects, such as the spawn points found
         // below, exist before they are looked up.
         yield return 0;
@@ -344,17 +344,15 @@ public class LevelManager : MonoBehaviour
             availableSpecialAttacks[type].TimeUntilReadyCountdown -= Time.deltaTime;
         }
 
-        // The player's death and the castle checks are separate tests, so more than one can be
-        // true in the same frame.
+        // The player's death is tested before the castles, and the level ends only once, so a
+        // castle or the last foe falling in the same frame does not end it again.
         if (Player.Health <= 0.0f)
         {
             Debug.Log("Game Over! Player dead");
             LevelState = LevelState.Lost;
             StartCoroutine(_WrapUp());
         }
-        
-
-        if (FriendCastle.Health <= 0.0f)
+        else if (FriendCastle.Health <= 0.0f)
         {
             //Game over!
             Debug.Log("Game Over! Foe won");
@@ -418,7 +416,7 @@ public class LevelManager : MonoBehaviour
 
         // With an empty foe list, a non-looping level is won. A looping level queues the whole
         // wave list again, which is why NumberOfFoes is -1 for looping levels.
-        if (foeUnits.Count == 0)
+        if (foeUnits.Count == 0 && shouldUpdate)
         {
             if (!this.levelConfig.Looping)
             {
@@ -742,16 +740,16 @@ public class LevelManager : MonoBehaviour
         }
         else if (type == SpecialAttackType.Currency_Fill)
         {
-            // The Currency_Fill_2 upgrade is tested first, so if both upgrades are owned the
-            // multiplier is 3.
-            if (this.gameSaveContainer.ActiveSave().HasUpgrade("Upgrade_Special_Currency_Fill_2"))
-            {
-                CurrencyBoostMultiplier = 3;
-                CurrencyBoostTimer = 10.0f;
-            }
-            else if (this.gameSaveContainer.ActiveSave().HasUpgrade("Upgrade_Special_Currency_Fill_3"))
+            // The Currency_Fill_3 upgrade is tested first, so if both upgrades are owned the
+            // multiplier is 4.
+            if (this.gameSaveContainer.ActiveSave().HasUpgrade("Upgrade_Special_Currency_Fill_3"))
             {
                 CurrencyBoostMultiplier = 4;
+                CurrencyBoostTimer = 10.0f;
+            }
+            else if (this.gameSaveContainer.ActiveSave().HasUpgrade("Upgrade_Special_Currency_Fill_2"))
+            {
+                CurrencyBoostMultiplier = 3;
                 CurrencyBoostTimer = 10.0f;
             }
             else
@@ -1117,6 +1115,8 @@ public class LevelManager : MonoBehaviour
             loadedDefinitions[type].Cost = sa.Cost;
             loadedDefinitions[type].TimeUntilReady = sa.CoolOff;
             loadedDefinitions[type].TimeUntilReadyCountdown = sa.TimeUntilReadyCountdown;
+
+            Destroy(original);
         }
 
         return loadedDefinitions;

@@ -358,6 +358,46 @@ public class LevelTests
         Assert.Equal(GroundUnitState.Dead, knight.GroundUnitState);
     }
 
+    /// <summary>Inspire and debuff cancel each other first; only the surplus of either lasts.</summary>
+    [Fact]
+    public void InspireAndDebuffCancelEachOtherAndOnlyTheSurplusLasts()
+    {
+        Play.Start();
+        GroundUnit peon = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Units/FriendPeon"))).GetComponent<GroundUnit>();
+        peon.TakeDebuff(null, 3f, 0f, 0f);
+        Assert.Equal(2f, peon.TakeInspire(5f), 3);
+        Assert.Equal(0f, peon.DebuffDelay, 3);
+        Assert.Equal(3f, peon.TakeDebuff(null, 5f, 0f, 0f), 3);
+        Assert.Equal(0f, peon.InspireDelay, 3);
+    }
+
+    /// <summary>A follower with armour that finds no leader inside the active range is killed all the same.</summary>
+    [Fact]
+    public void AnArmouredFollowerWithNoLeaderInRangeIsKilled()
+    {
+        Play.Start();
+        GroundUnit knight = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Units/FoeHeavyKnight"))).GetComponent<GroundUnit>();
+        knight.ShouldShadowUnit = true;
+        knight.Initialize(-0.1f, 0, LevelAtmosphere.None, LevelSetting.Day, GameSaveContainer.Load());
+        Play.Do("wait 0.1");
+        Assert.True(knight.Health <= 0f);
+        Assert.Equal(GroundUnitState.Dead, knight.GroundUnitState);
+    }
+
+    /// <summary>The third lemonade-rush upgrade, owned with the second, gives its own multiplier.</summary>
+    [Fact]
+    public void TheHighestOwnedCurrencyFillUpgradeSetsTheMultiplier()
+    {
+        LevelManager level = Level(0, save =>
+        {
+            Choose(save, "Peon", "Currency_Fill");
+            save.AddUpgrade("Upgrade_Special_Currency_Fill_2");
+            save.AddUpgrade("Upgrade_Special_Currency_Fill_3");
+        });
+        Play.Do("click SpecialAttackButtonContainer/Button0/Image Button");
+        Assert.Equal(4, level.CurrencyBoostMultiplier);
+    }
+
     /// <summary>The unit data's matchups act in play: a knight hits a peon half as hard again, and a peon's hits on a knight lose a quarter.</summary>
     [Fact]
     public void AMatchupInTheUnitDataScalesTheDamageBetweenTwoUnitTypesInALevel()
