@@ -172,15 +172,7 @@ public class ComponentTests
     public void OldStyleGunnerAndHeroFindAFoeAndFireAndItFiresBack()
     {
         Play.Start();
-        Object.Instantiate(Resources.Load("Locations/Playground_Day"));
-        AllyGunner gunner = OldUnit<AllyGunner>("Gunner", -0.25f, Team.Friend, 1f);
-        gunner.ProjectilePrefab = Shot<AllyGunnerProjectile>();
-        EnemyGrenadier grenadier = OldUnit<EnemyGrenadier>("Grenadier", 0.25f, Team.Foe, 0.6f);
-        grenadier.ChargeDirection = MovementDirection.Left;
-        grenadier.ProjectilePrefab = Shot<EnemyGrenadierProjectile>();
-        PlayerController hero = OldUnit<PlayerController>("Hero", -0.6f, Team.Friend, 0.5f);
-        hero.ProjectilePrefab = Shot<PlayerSlingshotProjectile>();
-        hero.healthBar = new GameObject("HealthBar").AddComponent<UISlider>();
+        var (gunner, grenadier, hero) = OldStyleField(-0.6f, 0.5f, MovementDirection.Right);
         Play.Do("wait 1.5");
         Assert.Equal<GroundUnit_old>(new GroundUnit_old[] { grenadier, grenadier, gunner }, new[] { gunner.target, hero.slingshotTarget, grenadier.target });
         Assert.Equal((1000f - 90f - 45f, 910f, 1f), (grenadier.Health, gunner.Health, hero.healthBar.sliderValue));
@@ -357,6 +349,25 @@ public class ComponentTests
         return unit;
     }
 
+    /// <summary>
+    /// A level's ground with the older units, each with its shot: a friend gunner and a foe grenadier
+    /// facing each other, and the hero at heroX charging as given.
+    /// </summary>
+    static (AllyGunner, EnemyGrenadier, PlayerController) OldStyleField(float heroX, float heroRange, MovementDirection heroCharge)
+    {
+        Object.Instantiate(Resources.Load("Locations/Playground_Day"));
+        AllyGunner gunner = OldUnit<AllyGunner>("Gunner", -0.25f, Team.Friend, 1f);
+        gunner.ProjectilePrefab = Shot<AllyGunnerProjectile>();
+        EnemyGrenadier grenadier = OldUnit<EnemyGrenadier>("Grenadier", 0.25f, Team.Foe, 0.6f);
+        grenadier.ChargeDirection = MovementDirection.Left;
+        grenadier.ProjectilePrefab = Shot<EnemyGrenadierProjectile>();
+        PlayerController hero = OldUnit<PlayerController>("Hero", heroX, Team.Friend, heroRange);
+        hero.ChargeDirection = heroCharge;
+        hero.ProjectilePrefab = Shot<PlayerSlingshotProjectile>();
+        hero.healthBar = new GameObject("HealthBar").AddComponent<UISlider>();
+        return (gunner, grenadier, hero);
+    }
+
     /// <summary>A projectile template as a prefab holds it: kept off (under an inactive holder), so only its copies run.</summary>
     static Transform Shot<T>() where T : Component
     {
@@ -382,16 +393,7 @@ public class ComponentTests
     public void OldStyleShotsGoWhenTheirTargetIsDestroyedAndTheIdleHeroFacesRight()
     {
         Play.Start();
-        Object.Instantiate(Resources.Load("Locations/Playground_Day"));
-        AllyGunner gunner = OldUnit<AllyGunner>("Gunner", -0.25f, Team.Friend, 1f);
-        gunner.ProjectilePrefab = Shot<AllyGunnerProjectile>();
-        EnemyGrenadier grenadier = OldUnit<EnemyGrenadier>("Grenadier", 0.25f, Team.Foe, 0.6f);
-        grenadier.ChargeDirection = MovementDirection.Left;
-        grenadier.ProjectilePrefab = Shot<EnemyGrenadierProjectile>();
-        PlayerController hero = OldUnit<PlayerController>("Hero", 1f, Team.Friend, 0.3f);
-        hero.ChargeDirection = MovementDirection.Left;
-        hero.ProjectilePrefab = Shot<PlayerSlingshotProjectile>();
-        hero.healthBar = new GameObject("HealthBar").AddComponent<UISlider>();
+        var (gunner, grenadier, hero) = OldStyleField(1f, 0.3f, MovementDirection.Left);
         Play.Do("wait 0.5");
         Assert.Equal(3, EngineRuntime.AllObjects.Count(go => go.name.EndsWith("Projectile(Clone)")));
         Object.Destroy(gunner.gameObject);
