@@ -941,11 +941,11 @@ public class GroundUnit : MonoBehaviour
 			var hit = hits[x];
             if (CanTargetUnits)
             {
-                var unitOnTheThree = hit.transform.GetComponent<GroundUnit>();
-                if (unitOnTheThree != null && unitOnTheThree.Team != Team 
-					&& unitOnTheThree.Health > 0)
+                var unit = hit.transform.GetComponent<GroundUnit>();
+                if (unit != null && unit.Team != Team 
+					&& unit.Health > 0)
                 {
-                    MeleeTarget = unitOnTheThree.transform;
+                    MeleeTarget = unit.transform;
                     return;
                 }
             }
@@ -1004,11 +1004,11 @@ public class GroundUnit : MonoBehaviour
 
             if (CanTargetUnits)
             {
-                var unitOnTheThree = hit.transform.GetComponent<GroundUnit>();
-                if (unitOnTheThree != null && unitOnTheThree.Team != Team 
-					&& unitOnTheThree.Health > 0)
+                var unit = hit.transform.GetComponent<GroundUnit>();
+                if (unit != null && unit.Team != Team 
+					&& unit.Health > 0)
                 {
-                    ProjectileTarget = unitOnTheThree.transform;
+                    ProjectileTarget = unit.transform;
                     return;
                 }
             }
@@ -1085,11 +1085,11 @@ public class GroundUnit : MonoBehaviour
             if (hit.transform == transform)
                 continue; // skip yourself
 
-            var unitOnTheThree = hit.transform.GetComponent<GroundUnit> ();
-			if (unitOnTheThree != null && unitOnTheThree.Team == Team 
-                && unitOnTheThree.Health > 0 && unitOnTheThree.Health < unitOnTheThree.MaxHealth)
+            var unit = hit.transform.GetComponent<GroundUnit> ();
+			if (unit != null && unit.Team == Team 
+                && unit.Health > 0 && unit.Health < unit.MaxHealth)
             {
-                friends.Add(unitOnTheThree.transform);
+                friends.Add(unit.transform);
             }
         }
         
@@ -1131,14 +1131,14 @@ public class GroundUnit : MonoBehaviour
             if (hit.transform == transform)
                 continue; // skip yourself
 
-            var unitOnTheThree = hit.transform.GetComponent<GroundUnit> ();
-			if (unitOnTheThree != null && unitOnTheThree.Team == Team 
-                && unitOnTheThree.Health > 0 && ! unitOnTheThree.ShouldShadowUnit)
+            var unit = hit.transform.GetComponent<GroundUnit> ();
+			if (unit != null && unit.Team == Team 
+                && unit.Health > 0 && ! unit.ShouldShadowUnit)
             {
-                var distanceToUnit = Vector3.Distance(unitOnTheThree.transform.position, transform.position);
+                var distanceToUnit = Vector3.Distance(unit.transform.position, transform.position);
                 if (distanceToUnit < closestDistance)
                 {
-                    closestUnitToShadow = unitOnTheThree;
+                    closestUnitToShadow = unit;
                     closestDistance = distanceToUnit;
                 }
             }
