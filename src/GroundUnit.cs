@@ -1865,7 +1865,7 @@ public class GroundUnit : MonoBehaviour
     {
         // Lower units get a smaller Z, drawing them in front; feet 0.05 above PlayerY give z =
         // -1.95.
-        var yOffset   = (GetBottomPoint().y - PlayerY);
+        var yOffset             = (GetBottomPoint().y - PlayerY);
         var z                   = -2.0f + yOffset;
         transform.position      = new Vector3(transform.position.x, transform.position.y, z);
     }
