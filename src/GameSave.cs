@@ -330,8 +330,8 @@ public class GameSave
 
 		// Medal indices 0 to 2 are checked across the 28 levels of the campaign, so the count
 		// ranges from 0 to 84.
-		for(int i = 0; i < 28; i++) {
-			int level = (28 * campaignNumber) + i;
+		for(int i = 0; i < LevelsPerCampaign; i++) {
+			int level = (LevelsPerCampaign * campaignNumber) + i;
 			if (HasMedal(level, 0)) {
 				count++;
 			}
@@ -354,8 +354,8 @@ public class GameSave
 		int campaignNumber = 0;
 		int.TryParse(campaign, out campaignNumber);
 
-		for(int i = 0; i < 28; i++) {
-			int level = (28 * campaignNumber) + i;
+		for(int i = 0; i < LevelsPerCampaign; i++) {
+			int level = (LevelsPerCampaign * campaignNumber) + i;
 			if (HasMedal(level, 0)) {
 				count++;
 			}			
