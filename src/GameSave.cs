@@ -418,19 +418,19 @@ public class GameSave
 
     public void SetTeam(GroundUnitType[] team)
     {
-        string GroundUnit = string.Empty;
+        string teamString = string.Empty;
 
         for (int i = 0; i < team.Length; i++)
         {
-            GroundUnit += NameHelper.GroundUnitTypeToString(team[i]);
+            teamString += NameHelper.GroundUnitTypeToString(team[i]);
 
             if (i != team.Length - 1)
             {
-                GroundUnit += ",";
+                teamString += ",";
             }
         }
 
-        Data["Team"] = GroundUnit;
+        Data["Team"] = teamString;
     }
 
     public int GetTeamSize()
@@ -579,19 +579,19 @@ public class GameSave
 
     public void SetSpecialAttacks(SpecialAttackType[] SpecialAttacks)
     {
-        string SpecialAttack = string.Empty;
+        string specialAttacksString = string.Empty;
 
         for (int i = 0; i < SpecialAttacks.Length; i++)
         {
-            SpecialAttack += NameHelper.SpecialAttackTypeToString(SpecialAttacks[i]);
+            specialAttacksString += NameHelper.SpecialAttackTypeToString(SpecialAttacks[i]);
 
             if (i != SpecialAttacks.Length - 1)
             {
-                SpecialAttack += ",";
+                specialAttacksString += ",";
             }
         }
 
-        Data["SpecialAttacks"] = SpecialAttack;
+        Data["SpecialAttacks"] = specialAttacksString;
     }
 
     public int GetSpecialAttacksSize()
