@@ -63,8 +63,8 @@ public class GameSave
 				string[] pair = dataToSplit [i].Split (new char[] { '=' });
 				if (pair.Length == 2) {
 					string key = WWW.UnEscapeURL (pair [0]);
-					string pass = WWW.UnEscapeURL (pair [1]);
-					Data [key] = pass;
+					string dataValue = WWW.UnEscapeURL (pair [1]);
+					Data [key] = dataValue;
 				}
 			}
 		}
