@@ -47,11 +47,11 @@ public class CampaignSelectScreen : MenuScreen {
         }
 
         // CurrentCampaign must be a whole number, or int.Parse throws before the screen shows.
-        int last = int.Parse(currentCampaign);
+        int currentCampaignIndex = int.Parse(currentCampaign);
 
         // Moves the grid one cell width left per campaign so the current one is in view before
         // recentering.
-        DragGrid.transform.localPosition = new Vector3(last * -DragGrid.cellWidth, 0.0f, 0.0f);
+        DragGrid.transform.localPosition = new Vector3(currentCampaignIndex * -DragGrid.cellWidth, 0.0f, 0.0f);
 
         DragGridCenter.Recenter();
 
