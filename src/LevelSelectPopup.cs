@@ -96,12 +96,12 @@ public class LevelSelectPopup : MenuScreen
 		
 		DifficultySlider.sliderValue = levelConfig.Difficulty;
 		
-		// Despite the name, this loop keeps the highest unit level, starting from 0, so a level
+		// This loop keeps the highest unit level, starting from 0, so a level
 		// with no units reads "Level 0".
-		int minUnitLevel = 0;
+		int maxUnitLevel = 0;
 		foreach(LevelConfig._Unit u in levelConfig.Units)
-		{ if(u.Level > minUnitLevel) { minUnitLevel = u.Level; } }
-		BulliesLevelLabel.text = "Level " + minUnitLevel;
+		{ if(u.Level > maxUnitLevel) { maxUnitLevel = u.Level; } }
+		BulliesLevelLabel.text = "Level " + maxUnitLevel;
 		
 		// All three medals start hidden, so state from an earlier Show cannot carry over; only
 		// medals that are held are turned back on.
