@@ -644,8 +644,7 @@ public class LevelManager : MonoBehaviour
     {
         if (LevelStatTracking.ContainsKey(key))
         {
-            Dictionary<LevelStatTrackingKey, string> dict = LevelStatTracking;
-            dict[key] = dict[key] + "," + value;
+            LevelStatTracking[key] += "," + value;
         }
         else
         {
