@@ -203,27 +203,27 @@ public class MiniTank : GroundUnit {
 		// iTween calls SetColor on this GameObject each frame with the tweened value.
 		iTween.ValueTo(gameObject, new Hashtable {{"from",1.0f},{"to", 0.3f},{"onupdate", "SetColor"}, {"easetype", iTween.EaseType.linear }, {"time",1.0f}});
 
-		GameObject go = Base.gameObject;
-		Hashtable ht = new Hashtable();
-		ht.Add("amount", new Vector3(0.0f, 0.1f, 0.0f));
-		ht.Add("easetype", iTween.EaseType.easeOutSine);
-		ht.Add("time", 0.5f);
-		iTween.MoveBy(go, ht);
+		GameObject hopObject = Base.gameObject;
+		Hashtable hopArgs = new Hashtable();
+		hopArgs.Add("amount", new Vector3(0.0f, 0.1f, 0.0f));
+		hopArgs.Add("easetype", iTween.EaseType.easeOutSine);
+		hopArgs.Add("time", 0.5f);
+		iTween.MoveBy(hopObject, hopArgs);
 
-		GameObject g = Base.gameObject;
-		Hashtable h = new Hashtable();
-		h.Add("amount", new Vector3(0.0f, 0.0f, 0.01f));
-		h.Add("easetype", iTween.EaseType.easeOutSine);
-		h.Add("time", 0.5f);
-		iTween.RotateBy(g, h);
+		GameObject tiltObject = Base.gameObject;
+		Hashtable tiltArgs = new Hashtable();
+		tiltArgs.Add("amount", new Vector3(0.0f, 0.0f, 0.01f));
+		tiltArgs.Add("easetype", iTween.EaseType.easeOutSine);
+		tiltArgs.Add("time", 0.5f);
+		iTween.RotateBy(tiltObject, tiltArgs);
 
 		yield return new WaitForSeconds(0.5f);
-		GameObject goo = Base.gameObject;
-		Hashtable hto = new Hashtable();
-		hto.Add("amount", new Vector3(0.0f, -0.2f, 0.0f));
-		hto.Add("easetype", iTween.EaseType.easeInSine);
-		hto.Add("time", 0.5f);
-		iTween.MoveBy(goo, hto);
+		GameObject dropObject = Base.gameObject;
+		Hashtable dropArgs = new Hashtable();
+		dropArgs.Add("amount", new Vector3(0.0f, -0.2f, 0.0f));
+		dropArgs.Add("easetype", iTween.EaseType.easeInSine);
+		dropArgs.Add("time", 0.5f);
+		iTween.MoveBy(dropObject, dropArgs);
 	}
 
 	/// <summary>
