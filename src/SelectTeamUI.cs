@@ -503,16 +503,16 @@ public class SelectTeamUI : MonoBehaviour {
 		// and the save's upgrades, so the effective values can differ from the Core ones. The
 		// object is destroyed once the panel is filled.
 		GameObject instantiated = (GameObject)Instantiate(Resources.Load("Units/Friend" + type));
-		GroundUnit instantiatedSynapse = instantiated.GetComponent<GroundUnit>();
-		instantiatedSynapse.InitializeDefinition(0, levelConfig.Atmosphere, levelConfig.Setting, gameSaveContainer);
+		GroundUnit unit = instantiated.GetComponent<GroundUnit>();
+		unit.InitializeDefinition(0, levelConfig.Atmosphere, levelConfig.Setting, gameSaveContainer);
 		
-		UnitDisplay_ArmorLabel.text = NameHelper.ArmorToFriendlyName(instantiatedSynapse.Armor);
-		UnitDisplay_ArmorSlider.sliderValue = instantiatedSynapse.Armor / MaxArmor;
+		UnitDisplay_ArmorLabel.text = NameHelper.ArmorToFriendlyName(unit.Armor);
+		UnitDisplay_ArmorSlider.sliderValue = unit.Armor / MaxArmor;
 		
 		// The armor change is scaled by 100 and floored, so tiny float differences below 0.01
 		// count as no change. For example, Armor 0.35 and CoreArmor 0.30 give 5, which turns the
 		// label green. A negative result turns it red, and no change white.
-		int armorDifference = (int)Mathf.Floor((instantiatedSynapse.Armor - instantiatedSynapse.CoreArmor) * 100);
+		int armorDifference = (int)Mathf.Floor((unit.Armor - unit.CoreArmor) * 100);
 		
 		if (armorDifference > 0) {
 			UnitDisplay_ArmorLabel.color = new Color(0f, 1f, 0f, 1f);
@@ -522,55 +522,55 @@ public class SelectTeamUI : MonoBehaviour {
 			UnitDisplay_ArmorLabel.color = new Color(1f, 1f, 1f, 1f);
 		}
 		
-		if (instantiatedSynapse.GroundUnitType == GroundUnitType.Healer) {
+		if (unit.GroundUnitType == GroundUnitType.Healer) {
 			// The label shows the core value followed by the signed difference. For example, core
 			// 20 and effective 25 give "20+5", and effective 18 gives "20-2". Healers show heal
 			// effect in place of damage.
-			UnitDisplay_AttackLabel.text = "" + (int)instantiatedSynapse.CoreHealEffect;
-			if (instantiatedSynapse.HealEffect != instantiatedSynapse.CoreHealEffect) {
-				if (instantiatedSynapse.HealEffect - instantiatedSynapse.CoreHealEffect < 0) {
-					UnitDisplay_AttackLabel.text += "" + (int)(instantiatedSynapse.HealEffect - instantiatedSynapse.CoreHealEffect); 
+			UnitDisplay_AttackLabel.text = "" + (int)unit.CoreHealEffect;
+			if (unit.HealEffect != unit.CoreHealEffect) {
+				if (unit.HealEffect - unit.CoreHealEffect < 0) {
+					UnitDisplay_AttackLabel.text += "" + (int)(unit.HealEffect - unit.CoreHealEffect); 
 				} else {
-					UnitDisplay_AttackLabel.text += "+" + (int)(instantiatedSynapse.HealEffect - instantiatedSynapse.CoreHealEffect); 
+					UnitDisplay_AttackLabel.text += "+" + (int)(unit.HealEffect - unit.CoreHealEffect); 
 				}
 			}
 			DamageOrHealSprite.spriteName = "SelectTeamScreen_InfoCore_Heal";
 			DamageOrHealSprite.MakePixelPerfect();
 		} else {
-			UnitDisplay_AttackLabel.text = "" + (int)instantiatedSynapse.CoreDamage;
-			if (instantiatedSynapse.Damage != instantiatedSynapse.CoreDamage) {
-				if (instantiatedSynapse.Damage - instantiatedSynapse.CoreDamage < 0) {
-				UnitDisplay_AttackLabel.text += "" + (int)(instantiatedSynapse.Damage - instantiatedSynapse.CoreDamage); 
+			UnitDisplay_AttackLabel.text = "" + (int)unit.CoreDamage;
+			if (unit.Damage != unit.CoreDamage) {
+				if (unit.Damage - unit.CoreDamage < 0) {
+				UnitDisplay_AttackLabel.text += "" + (int)(unit.Damage - unit.CoreDamage); 
 				} else {
-					UnitDisplay_AttackLabel.text += "+" + (int)(instantiatedSynapse.Damage - instantiatedSynapse.CoreDamage); 
+					UnitDisplay_AttackLabel.text += "+" + (int)(unit.Damage - unit.CoreDamage); 
 				}
 			}
 			DamageOrHealSprite.spriteName = "SelectTeamScreen_InfoCore_Attack";
 			DamageOrHealSprite.MakePixelPerfect();
-			Debug.Log(instantiatedSynapse.name + " has Damage: " + instantiatedSynapse.Damage + " and CoreDamage: " + instantiatedSynapse.CoreDamage);
+			Debug.Log(unit.name + " has Damage: " + unit.Damage + " and CoreDamage: " + unit.CoreDamage);
 		}
 		
 		// Each slider is the effective value divided by the inspector maximum. Values above the
 		// maximum give a ratio over 1.
-		UnitDisplay_AttackSlider.sliderValue = instantiatedSynapse.GroundUnitType == GroundUnitType.Healer ? instantiatedSynapse.HealEffect / MaxHealEffect : instantiatedSynapse.Damage / MaxDamage;
+		UnitDisplay_AttackSlider.sliderValue = unit.GroundUnitType == GroundUnitType.Healer ? unit.HealEffect / MaxHealEffect : unit.Damage / MaxDamage;
 
-		UnitDisplay_CostLabel.text = "" + instantiatedSynapse.Cost;
+		UnitDisplay_CostLabel.text = "" + unit.Cost;
 
 		// For example, CoreHealth 100, Health 120 and RegenerationRate 2 give "100+20[+2]", and
 		// Health 90 gives "100-10". The bracketed part appears only when regeneration is non-zero.
-		UnitDisplay_HealthLabel.text = "" + (int)instantiatedSynapse.CoreHealth + (instantiatedSynapse.CoreHealth == instantiatedSynapse.Health ? string.Empty : (instantiatedSynapse.Health > instantiatedSynapse.CoreHealth ? "+" : string.Empty) + (int)(instantiatedSynapse.Health - instantiatedSynapse.CoreHealth)) + (instantiatedSynapse.RegenerationRate == 0 ? string.Empty : "[+" + (int)instantiatedSynapse.RegenerationRate + "]");
-		UnitDisplay_HealthSlider.sliderValue = instantiatedSynapse.Health / MaxHealth;
+		UnitDisplay_HealthLabel.text = "" + (int)unit.CoreHealth + (unit.CoreHealth == unit.Health ? string.Empty : (unit.Health > unit.CoreHealth ? "+" : string.Empty) + (int)(unit.Health - unit.CoreHealth)) + (unit.RegenerationRate == 0 ? string.Empty : "[+" + (int)unit.RegenerationRate + "]");
+		UnitDisplay_HealthSlider.sliderValue = unit.Health / MaxHealth;
 		
 		// A MaxCount of 0 or less means no cap, so the label is left empty.
-		UnitDisplay_MaxBuildLabel.text = instantiatedSynapse.MaxCount > 0 ? "Max " + instantiatedSynapse.MaxCount : string.Empty;
-		UnitDisplay_NameLabel.text = "" + NameHelper.FriendGroundUnitDisplayName(instantiatedSynapse.GroundUnitType);
-		UnitDisplay_ShortDescriptionLabel.text = "\"" + NameHelper.FriendGroundUnitShortDescription(instantiatedSynapse.GroundUnitType).ToUpper() + "\"";
-		UnitDisplay_SpeedLabel.text = NameHelper.SpeedToFriendlyName(instantiatedSynapse.WalkingSpeed);
-		UnitDisplay_SpeedSlider.sliderValue = instantiatedSynapse.WalkingSpeed / MaxSpeed;
+		UnitDisplay_MaxBuildLabel.text = unit.MaxCount > 0 ? "Max " + unit.MaxCount : string.Empty;
+		UnitDisplay_NameLabel.text = "" + NameHelper.FriendGroundUnitDisplayName(unit.GroundUnitType);
+		UnitDisplay_ShortDescriptionLabel.text = "\"" + NameHelper.FriendGroundUnitShortDescription(unit.GroundUnitType).ToUpper() + "\"";
+		UnitDisplay_SpeedLabel.text = NameHelper.SpeedToFriendlyName(unit.WalkingSpeed);
+		UnitDisplay_SpeedSlider.sliderValue = unit.WalkingSpeed / MaxSpeed;
 		
 		// The animation library is captured here because the instance is destroyed further down,
 		// while the display sprite keeps using this animation.
-		tk2dSpriteAnimation spriteAnim = ((tk2dAnimatedSprite)instantiatedSynapse.sprite).anim;
+		tk2dSpriteAnimation spriteAnim = ((tk2dAnimatedSprite)unit.sprite).anim;
 			
 		for (int i = 0; i < WeakAgainstSprites.Length; i++) {
 				WeakAgainstSprites[i].alpha = 0;
@@ -586,64 +586,64 @@ public class SelectTeamUI : MonoBehaviour {
 		// over, so later categories only fill the icon slots that are left.
 		ArrayList adaedWeatherIcons = new ArrayList();
 			
-		for (int i = 0; i < instantiatedSynapse.WeatherEffects.Length; i++) {
+		for (int i = 0; i < unit.WeatherEffects.Length; i++) {
 			// Bonuses count only if they need no upgrade or the save owns the required upgrade.
 			// Penalties are shown without that check. Once StrongAgainstSprites or
 			// WeakAgainstSprites is full, further effects of that kind are dropped.
-			if (instantiatedSynapse.WeatherEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
-				if (!instantiatedSynapse.WeatherEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(instantiatedSynapse.WeatherEffects[i].UpgradeRequired)) {
-					if (!adaedWeatherIcons.Contains(instantiatedSynapse.WeatherEffects[i].LevelAtmosphere)) {
+			if (unit.WeatherEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
+				if (!unit.WeatherEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(unit.WeatherEffects[i].UpgradeRequired)) {
+					if (!adaedWeatherIcons.Contains(unit.WeatherEffects[i].LevelAtmosphere)) {
 						StrongAgainstSprites[strongAgainstIndex].alpha = 1;
-						StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.LevelAtmosphereSpriteName(instantiatedSynapse.WeatherEffects[i].LevelAtmosphere) + "_weather_icon_small";
+						StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.LevelAtmosphereSpriteName(unit.WeatherEffects[i].LevelAtmosphere) + "_weather_icon_small";
 						StrongAgainstSprites[strongAgainstIndex++].MakePixelPerfect();
-						adaedWeatherIcons.Add(instantiatedSynapse.WeatherEffects[i].LevelAtmosphere);
+						adaedWeatherIcons.Add(unit.WeatherEffects[i].LevelAtmosphere);
 					}
 				}
-				} else if (instantiatedSynapse.WeatherEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(instantiatedSynapse.WeatherEffects[i].LevelAtmosphere)) {
+				} else if (unit.WeatherEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(unit.WeatherEffects[i].LevelAtmosphere)) {
 					WeakAgainstSprites[weakAgainstIndex].alpha = 1;
-					WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.LevelAtmosphereSpriteName(instantiatedSynapse.WeatherEffects[i].LevelAtmosphere) + "_weather_icon_small";
+					WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.LevelAtmosphereSpriteName(unit.WeatherEffects[i].LevelAtmosphere) + "_weather_icon_small";
 					WeakAgainstSprites[weakAgainstIndex++].MakePixelPerfect();
-					adaedWeatherIcons.Add(instantiatedSynapse.WeatherEffects[i].LevelAtmosphere);
+					adaedWeatherIcons.Add(unit.WeatherEffects[i].LevelAtmosphere);
 				}
 			}
 
 			adaedWeatherIcons.Clear();
-			for (int i = 0; i < instantiatedSynapse.SettingEffects.Length; i++) {
-				if (instantiatedSynapse.SettingEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
-					if (!instantiatedSynapse.SettingEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(instantiatedSynapse.SettingEffects[i].UpgradeRequired)) {
-						if (!adaedWeatherIcons.Contains(instantiatedSynapse.SettingEffects[i].LevelSetting)) {
+			for (int i = 0; i < unit.SettingEffects.Length; i++) {
+				if (unit.SettingEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
+					if (!unit.SettingEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(unit.SettingEffects[i].UpgradeRequired)) {
+						if (!adaedWeatherIcons.Contains(unit.SettingEffects[i].LevelSetting)) {
 							StrongAgainstSprites[strongAgainstIndex].alpha = 1;
-							StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.LevelSettingSpriteName(instantiatedSynapse.SettingEffects[i].LevelSetting) + "_weather_icon_small";
+							StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.LevelSettingSpriteName(unit.SettingEffects[i].LevelSetting) + "_weather_icon_small";
 							StrongAgainstSprites[strongAgainstIndex++].MakePixelPerfect();
-							adaedWeatherIcons.Add(instantiatedSynapse.SettingEffects[i].LevelSetting);
+							adaedWeatherIcons.Add(unit.SettingEffects[i].LevelSetting);
 						}
 					}
-			} else if (instantiatedSynapse.SettingEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(instantiatedSynapse.SettingEffects[i].LevelSetting)) {
+			} else if (unit.SettingEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(unit.SettingEffects[i].LevelSetting)) {
 				WeakAgainstSprites[weakAgainstIndex].alpha = 1;
-				WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.LevelSettingSpriteName(instantiatedSynapse.SettingEffects[i].LevelSetting) + "_weather_icon_small";
+				WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.LevelSettingSpriteName(unit.SettingEffects[i].LevelSetting) + "_weather_icon_small";
 				WeakAgainstSprites[weakAgainstIndex++].MakePixelPerfect();
-				adaedWeatherIcons.Add(instantiatedSynapse.SettingEffects[i].LevelSetting);
+				adaedWeatherIcons.Add(unit.SettingEffects[i].LevelSetting);
 				}
 			}
 
 			adaedWeatherIcons.Clear();
-			for (int i = 0; i < instantiatedSynapse.UnitEffects.Length; i++) {
-				if (instantiatedSynapse.UnitEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
-					if (!instantiatedSynapse.UnitEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(instantiatedSynapse.UnitEffects[i].UpgradeRequired)) {
-						if (!adaedWeatherIcons.Contains(instantiatedSynapse.UnitEffects[i].GroundUnitType)) {
+			for (int i = 0; i < unit.UnitEffects.Length; i++) {
+				if (unit.UnitEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
+					if (!unit.UnitEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(unit.UnitEffects[i].UpgradeRequired)) {
+						if (!adaedWeatherIcons.Contains(unit.UnitEffects[i].GroundUnitType)) {
 							StrongAgainstSprites[strongAgainstIndex].alpha = 1;
-							StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.GroundUnitSpriteName(instantiatedSynapse.UnitEffects[i].GroundUnitType) + "_foe_minimap_icon";
+							StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.GroundUnitSpriteName(unit.UnitEffects[i].GroundUnitType) + "_foe_minimap_icon";
 							StrongAgainstSprites[strongAgainstIndex].MakePixelPerfect();
 							StrongAgainstSprites[strongAgainstIndex++].MakePixelPerfect();
-							adaedWeatherIcons.Add(instantiatedSynapse.UnitEffects[i].GroundUnitType);
+							adaedWeatherIcons.Add(unit.UnitEffects[i].GroundUnitType);
 						}
 					}
-			} else if (instantiatedSynapse.UnitEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(instantiatedSynapse.UnitEffects[i].GroundUnitType)) {
+			} else if (unit.UnitEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(unit.UnitEffects[i].GroundUnitType)) {
 					WeakAgainstSprites[weakAgainstIndex].alpha = 1;
-					WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.GroundUnitSpriteName(instantiatedSynapse.UnitEffects[i].GroundUnitType) + "_foe_minimap_icon";
+					WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.GroundUnitSpriteName(unit.UnitEffects[i].GroundUnitType) + "_foe_minimap_icon";
 					WeakAgainstSprites[weakAgainstIndex].MakePixelPerfect();
 					WeakAgainstSprites[weakAgainstIndex++].MakePixelPerfect();
-					adaedWeatherIcons.Add(instantiatedSynapse.UnitEffects[i].GroundUnitType);
+					adaedWeatherIcons.Add(unit.UnitEffects[i].GroundUnitType);
 				}
 			}
 
@@ -651,7 +651,7 @@ public class SelectTeamUI : MonoBehaviour {
 			// example, level 3 with MaxLevel 10 gives "3/10" and a slider at 0.3.
 			UnitDisplay_LevelLabel.text = "" + gameSaveContainer.ActiveSave().GetGroundUnitLevel(type) + "/" + (int)MaxLevel;
 			UnitDisplay_LevelSlider.sliderValue = gameSaveContainer.ActiveSave().GetGroundUnitLevel(type) / MaxLevel;
-			UnitDisplay_RechargeLabel.text = instantiatedSynapse.CoolOff + "s";
+			UnitDisplay_RechargeLabel.text = unit.CoolOff + "s";
 			Destroy(instantiated);
 			
 			UnitDisplay_Sprite.anim = spriteAnim;
