@@ -700,14 +700,14 @@ public class SelectTeamUI : MonoBehaviour {
 		// This follows the same pattern as units: a config prefab under "Config/SpecialAttacks/"
 		// is instantiated only to read its initialized values, and then it is destroyed.
 		GameObject instantiated = (GameObject)Instantiate(Resources.Load("Config/SpecialAttacks/" + type));
-		SpecialAttack instantiatedSynapse = instantiated.GetComponent<SpecialAttack>();
-		instantiatedSynapse.InitializeDefinition(levelConfig.Atmosphere, levelConfig.Setting, gameSaveContainer);
+		SpecialAttack specialAttack = instantiated.GetComponent<SpecialAttack>();
+		specialAttack.InitializeDefinition(levelConfig.Atmosphere, levelConfig.Setting, gameSaveContainer);
 
-		SpecialAttackDisplay_NameLabel.text = NameHelper.SpecialAttackDisplayName(instantiatedSynapse.SpecialAttackType).ToUpper();
-		SpecialAttackDisplay_ShortDescriptionLabel.text = "\"" + NameHelper.SpecialAttackShortDescription(instantiatedSynapse.SpecialAttackType).ToUpper() + "\"";
-		SpecialAttackDisplay_DescriptionLabel.text = NameHelper.SpecialAttackLongDescription(instantiatedSynapse.SpecialAttackType);
-		SpecialAttackDisplay_CostLabel.text = string.Empty + instantiatedSynapse.Cost;
-		SpecialAttackDisplay_RechargeLabel.text = string.Empty + instantiatedSynapse.CoolOff + "s";
+		SpecialAttackDisplay_NameLabel.text = NameHelper.SpecialAttackDisplayName(specialAttack.SpecialAttackType).ToUpper();
+		SpecialAttackDisplay_ShortDescriptionLabel.text = "\"" + NameHelper.SpecialAttackShortDescription(specialAttack.SpecialAttackType).ToUpper() + "\"";
+		SpecialAttackDisplay_DescriptionLabel.text = NameHelper.SpecialAttackLongDescription(specialAttack.SpecialAttackType);
+		SpecialAttackDisplay_CostLabel.text = string.Empty + specialAttack.Cost;
+		SpecialAttackDisplay_RechargeLabel.text = string.Empty + specialAttack.CoolOff + "s";
 		// A negative count means unlimited uses. In that case the number is hidden and the
 		// infinity sprite is shown.
 		if (gameSaveContainer.ActiveSave().GetSpecialAttackCount(type) >= 0) {
@@ -718,10 +718,10 @@ public class SelectTeamUI : MonoBehaviour {
 			SpecialAttackDisplay_InfinitySprite.alpha = 1;
 		}
 		
-		SpecialAttackDisplay_LevelLabel.text = instantiatedSynapse.Level + "/" + instantiatedSynapse.MaxLevel;
+		SpecialAttackDisplay_LevelLabel.text = specialAttack.Level + "/" + specialAttack.MaxLevel;
 		// The cast to float avoids integer division. For example, Level 2 and MaxLevel 5 give 0.4
 		// rather than 0.
-		SpecialAttackDisplay_LevelSlider.sliderValue = instantiatedSynapse.Level / (float)instantiatedSynapse.MaxLevel;
+		SpecialAttackDisplay_LevelSlider.sliderValue = specialAttack.Level / (float)specialAttack.MaxLevel;
 		
 		Destroy(instantiated);
 		
