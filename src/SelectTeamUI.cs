@@ -169,11 +169,11 @@ public class SelectTeamUI : MonoBehaviour {
 		// The upgrades button is scaled to zero until level 3 is unlocked. It is still initialized
 		// with the available upgrade count.
 		if (gameSaveContainer.ActiveSave ().LastLevelUnlocked < 3) {
-			((Transform)upgradesButton.transform).localScale = Vector3.zero; 
+			upgradesButton.transform.localScale = Vector3.zero; 
 		}
 
 		int availableUpgrades = upgrades.GetTotalAvailableUpgrades (gameSaveContainer, true);
-		SelectTeamUI_UpgradesButtonhandler handler = (SelectTeamUI_UpgradesButtonhandler)upgradesButton.GetComponent<SelectTeamUI_UpgradesButtonhandler>();
+		SelectTeamUI_UpgradesButtonhandler handler = upgradesButton.GetComponent<SelectTeamUI_UpgradesButtonhandler>();
 		handler.Initialize (availableUpgrades);
 		
 		LevelTitleLabel.text = levelConfig.Title;
@@ -570,7 +570,7 @@ public class SelectTeamUI : MonoBehaviour {
 		
 		// The animation library is captured here because the instance is destroyed further down,
 		// while the display sprite keeps using this animation.
-		tk2dSpriteAnimation spriteAnim = ((tk2dAnimatedSprite)unit.sprite).anim;
+		tk2dSpriteAnimation spriteAnim = unit.sprite.anim;
 			
 		for (int i = 0; i < WeakAgainstSprites.Length; i++) {
 				WeakAgainstSprites[i].alpha = 0;
