@@ -584,7 +584,7 @@ public class SelectTeamUI : MonoBehaviour {
 		// This list stops the same atmosphere, setting or enemy type from getting two icons within
 		// one category. It is cleared between categories, but the strong and weak indices carry
 		// over, so later categories only fill the icon slots that are left.
-		ArrayList adaedWeatherIcons = new ArrayList();
+		ArrayList addedIcons = new ArrayList();
 			
 		for (int i = 0; i < unit.WeatherEffects.Length; i++) {
 			// Bonuses count only if they need no upgrade or the save owns the required upgrade.
@@ -592,58 +592,58 @@ public class SelectTeamUI : MonoBehaviour {
 			// WeakAgainstSprites is full, further effects of that kind are dropped.
 			if (unit.WeatherEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
 				if (!unit.WeatherEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(unit.WeatherEffects[i].UpgradeRequired)) {
-					if (!adaedWeatherIcons.Contains(unit.WeatherEffects[i].LevelAtmosphere)) {
+					if (!addedIcons.Contains(unit.WeatherEffects[i].LevelAtmosphere)) {
 						StrongAgainstSprites[strongAgainstIndex].alpha = 1;
 						StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.LevelAtmosphereSpriteName(unit.WeatherEffects[i].LevelAtmosphere) + "_weather_icon_small";
 						StrongAgainstSprites[strongAgainstIndex++].MakePixelPerfect();
-						adaedWeatherIcons.Add(unit.WeatherEffects[i].LevelAtmosphere);
+						addedIcons.Add(unit.WeatherEffects[i].LevelAtmosphere);
 					}
 				}
-				} else if (unit.WeatherEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(unit.WeatherEffects[i].LevelAtmosphere)) {
+				} else if (unit.WeatherEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !addedIcons.Contains(unit.WeatherEffects[i].LevelAtmosphere)) {
 					WeakAgainstSprites[weakAgainstIndex].alpha = 1;
 					WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.LevelAtmosphereSpriteName(unit.WeatherEffects[i].LevelAtmosphere) + "_weather_icon_small";
 					WeakAgainstSprites[weakAgainstIndex++].MakePixelPerfect();
-					adaedWeatherIcons.Add(unit.WeatherEffects[i].LevelAtmosphere);
+					addedIcons.Add(unit.WeatherEffects[i].LevelAtmosphere);
 				}
 			}
 
-			adaedWeatherIcons.Clear();
+			addedIcons.Clear();
 			for (int i = 0; i < unit.SettingEffects.Length; i++) {
 				if (unit.SettingEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
 					if (!unit.SettingEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(unit.SettingEffects[i].UpgradeRequired)) {
-						if (!adaedWeatherIcons.Contains(unit.SettingEffects[i].LevelSetting)) {
+						if (!addedIcons.Contains(unit.SettingEffects[i].LevelSetting)) {
 							StrongAgainstSprites[strongAgainstIndex].alpha = 1;
 							StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.LevelSettingSpriteName(unit.SettingEffects[i].LevelSetting) + "_weather_icon_small";
 							StrongAgainstSprites[strongAgainstIndex++].MakePixelPerfect();
-							adaedWeatherIcons.Add(unit.SettingEffects[i].LevelSetting);
+							addedIcons.Add(unit.SettingEffects[i].LevelSetting);
 						}
 					}
-			} else if (unit.SettingEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(unit.SettingEffects[i].LevelSetting)) {
+			} else if (unit.SettingEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !addedIcons.Contains(unit.SettingEffects[i].LevelSetting)) {
 				WeakAgainstSprites[weakAgainstIndex].alpha = 1;
 				WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.LevelSettingSpriteName(unit.SettingEffects[i].LevelSetting) + "_weather_icon_small";
 				WeakAgainstSprites[weakAgainstIndex++].MakePixelPerfect();
-				adaedWeatherIcons.Add(unit.SettingEffects[i].LevelSetting);
+				addedIcons.Add(unit.SettingEffects[i].LevelSetting);
 				}
 			}
 
-			adaedWeatherIcons.Clear();
+			addedIcons.Clear();
 			for (int i = 0; i < unit.UnitEffects.Length; i++) {
 				if (unit.UnitEffects[i].EffectType == EffectType.Bonus && strongAgainstIndex < StrongAgainstSprites.Length) {
 					if (!unit.UnitEffects[i].RequiresUpgrade || gameSaveContainer.ActiveSave().HasUpgrade(unit.UnitEffects[i].UpgradeRequired)) {
-						if (!adaedWeatherIcons.Contains(unit.UnitEffects[i].GroundUnitType)) {
+						if (!addedIcons.Contains(unit.UnitEffects[i].GroundUnitType)) {
 							StrongAgainstSprites[strongAgainstIndex].alpha = 1;
 							StrongAgainstSprites[strongAgainstIndex].spriteName = NameHelper.GroundUnitSpriteName(unit.UnitEffects[i].GroundUnitType) + "_foe_minimap_icon";
 							StrongAgainstSprites[strongAgainstIndex].MakePixelPerfect();
 							StrongAgainstSprites[strongAgainstIndex++].MakePixelPerfect();
-							adaedWeatherIcons.Add(unit.UnitEffects[i].GroundUnitType);
+							addedIcons.Add(unit.UnitEffects[i].GroundUnitType);
 						}
 					}
-			} else if (unit.UnitEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !adaedWeatherIcons.Contains(unit.UnitEffects[i].GroundUnitType)) {
+			} else if (unit.UnitEffects[i].EffectType == EffectType.Penalty && weakAgainstIndex < WeakAgainstSprites.Length && !addedIcons.Contains(unit.UnitEffects[i].GroundUnitType)) {
 					WeakAgainstSprites[weakAgainstIndex].alpha = 1;
 					WeakAgainstSprites[weakAgainstIndex].spriteName = NameHelper.GroundUnitSpriteName(unit.UnitEffects[i].GroundUnitType) + "_foe_minimap_icon";
 					WeakAgainstSprites[weakAgainstIndex].MakePixelPerfect();
 					WeakAgainstSprites[weakAgainstIndex++].MakePixelPerfect();
-					adaedWeatherIcons.Add(unit.UnitEffects[i].GroundUnitType);
+					addedIcons.Add(unit.UnitEffects[i].GroundUnitType);
 				}
 			}
 
