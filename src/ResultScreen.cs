@@ -834,7 +834,7 @@ public class ResultScreen : MonoBehaviour
 		
 		// The time step is the duration divided by 25, rounded up to whole units. For example, a
 		// duration of 47.3 steps by 2 and takes 24 ticks.
-		float timeIncrement = Mathf.Ceil((float)levelManager.levelDuration / 25);
+		float timeIncrement = Mathf.Ceil(levelManager.levelDuration / 25);
 		int bulliesKilled = levelManager.GetStatTracking(LevelStatTrackingKey.KilledEnemyUnits).Length;
 		int bulliesIncrement = (int)Mathf.Ceil((float)bulliesKilled / 25);
 		int marblesIncrement = (int) Mathf.Ceil((float)levelManager.marblesCollected / 25);
