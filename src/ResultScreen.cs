@@ -728,8 +728,8 @@ public class ResultScreen : MonoBehaviour
 			else if(levelManager.levelConfig.SpecialAchievement_Type == LevelSpecialAchievementType.UseSpecialAttacks)
 			{
 				int count = 0;
-				string[] spacialAttacksPerformed = levelManager.GetStatTracking(LevelStatTrackingKey.SpecialAttacksPerformed);
-				foreach(var item in spacialAttacksPerformed)
+				string[] specialAttacksPerformed = levelManager.GetStatTracking(LevelStatTrackingKey.SpecialAttacksPerformed);
+				foreach(var item in specialAttacksPerformed)
 				{
 					if(levelManager.levelConfig.SpecialAchievement_Conditional == LevelSpecialAchievementConditional.Any)
 					{
