@@ -53,8 +53,8 @@ public class Player : GroundUnit {
 	public override void Start() {
 		base.Start();
 
-		Transform uirRoot = GameObject.Find("UI Root (2D)").transform;
-		NGUICamera = uirRoot.Find("Camera").GetComponent<Camera>();
+		Transform uiRoot = GameObject.Find("UI Root (2D)").transform;
+		NGUICamera = uiRoot.Find("Camera").GetComponent<Camera>();
 		
 		startPosition = transform.position;
 		// Shifts the player 1.6 left of its placed spot. The intro shifts it a further 1.6 and
