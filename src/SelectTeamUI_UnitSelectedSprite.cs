@@ -14,8 +14,8 @@ public class SelectTeamUI_UnitSelectedSprite : MonoBehaviour {
 	
 	UISprite SelectedArrowSprite;
 	
-	UISprite SpecialAttackSprite;
-	UIImageButton SpecialAttackButton;
+	UISprite UnitSprite;
+	UIImageButton ImageButton;
 	UILabel CostLabel;
 	
 	UISprite RemoveIcon;
@@ -67,11 +67,11 @@ public class SelectTeamUI_UnitSelectedSprite : MonoBehaviour {
 		if (SelectedArrowSprite == null)
 			SelectedArrowSprite = transform.FindChild("SelectedArrowSprite").GetComponent<UISprite>();
 		
-		if (SpecialAttackButton == null)
-			SpecialAttackButton  = transform.FindChild("Image Button").GetComponent<UIImageButton>();
+		if (ImageButton == null)
+			ImageButton  = transform.FindChild("Image Button").GetComponent<UIImageButton>();
 		
-		if (SpecialAttackSprite == null && SpecialAttackButton != null)
-			SpecialAttackSprite = SpecialAttackButton.transform.FindChild("Background").GetComponent<UISprite>();
+		if (UnitSprite == null && ImageButton != null)
+			UnitSprite = ImageButton.transform.FindChild("Background").GetComponent<UISprite>();
 		
 		if (CostLabel == null)
 			CostLabel = transform.FindChild("CostLabel").GetComponent<UILabel>();
@@ -124,31 +124,31 @@ public class SelectTeamUI_UnitSelectedSprite : MonoBehaviour {
 		// Empty slots show the placeholder "unit_empty_button" in all button states.
 		if(type == GroundUnitType.None)
 		{
-			if(SpecialAttackSprite)
+			if(UnitSprite)
 			{
-				SpecialAttackSprite.spriteName = "unit_empty_button";
-				SpecialAttackButton.normalSprite = "unit_empty_button";
-				SpecialAttackButton.hoverSprite = "unit_empty_button";
-				SpecialAttackButton.pressedSprite = "unit_empty_button";
-				SpecialAttackSprite.color = new Color(1,1,1,1);
+				UnitSprite.spriteName = "unit_empty_button";
+				ImageButton.normalSprite = "unit_empty_button";
+				ImageButton.hoverSprite = "unit_empty_button";
+				ImageButton.pressedSprite = "unit_empty_button";
+				UnitSprite.color = new Color(1,1,1,1);
 			}
 		}
 		else
 		{
-			if(SpecialAttackSprite)
+			if(UnitSprite)
 			{
-				SpecialAttackSprite.color = new Color(1,1,1,1);
+				UnitSprite.color = new Color(1,1,1,1);
 			}
 			
 			string nameID = NameHelper.GroundUnitSpriteName(this.GroundUnitType);
 			
-			if(SpecialAttackSprite)
+			if(UnitSprite)
 			{
-				SpecialAttackSprite.spriteName = nameID + "_button";
-				SpecialAttackButton.normalSprite = nameID + "_button";
-				SpecialAttackButton.hoverSprite = nameID + "_button";
-				SpecialAttackButton.pressedSprite = nameID + "_button";
-				SpecialAttackSprite.color = new Color(1,1,1,1);
+				UnitSprite.spriteName = nameID + "_button";
+				ImageButton.normalSprite = nameID + "_button";
+				ImageButton.hoverSprite = nameID + "_button";
+				ImageButton.pressedSprite = nameID + "_button";
+				UnitSprite.color = new Color(1,1,1,1);
 			}
 			
 			if(FrameSprite)
