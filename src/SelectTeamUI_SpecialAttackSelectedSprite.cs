@@ -13,8 +13,8 @@ public class SelectTeamUI_SpecialAttackSelectedSprite : MonoBehaviour {
 	
 	UISprite SelectedArrowSprite;
 	
-	UISprite UnitSprite;
-	UIImageButton UnitButton;
+	UISprite SpecialAttackSprite;
+	UIImageButton ImageButton;
 
 	UISprite RemoveIcon;
 	bool isDisabled;
@@ -52,11 +52,11 @@ public class SelectTeamUI_SpecialAttackSelectedSprite : MonoBehaviour {
 		if (SelectedArrowSprite == null) 
 			SelectedArrowSprite = transform.FindChild("SelectedArrowSprite").GetComponent<UISprite>();
 		
-		if (UnitButton == null)
-			UnitButton  = transform.FindChild("Image Button").GetComponent<UIImageButton>();
+		if (ImageButton == null)
+			ImageButton  = transform.FindChild("Image Button").GetComponent<UIImageButton>();
 		
-		if (UnitSprite == null && UnitButton != null)
-			UnitSprite = UnitButton.transform.FindChild("Background").GetComponent<UISprite>();
+		if (SpecialAttackSprite == null && ImageButton != null)
+			SpecialAttackSprite = ImageButton.transform.FindChild("Background").GetComponent<UISprite>();
 		
 		if (RemoveIcon == null)
 			RemoveIcon = transform.FindChild("RemoveSprite").GetComponent<UISprite>();
@@ -72,31 +72,31 @@ public class SelectTeamUI_SpecialAttackSelectedSprite : MonoBehaviour {
 		// Empty slots use the "perk_empty_button" placeholder in every button state.
 		if(type == SpecialAttackType.None)
 		{
-			if(UnitSprite)
+			if(SpecialAttackSprite)
 			{
-				UnitSprite.spriteName = "perk_empty_button";
-				UnitButton.normalSprite = "perk_empty_button";
-				UnitButton.hoverSprite = "perk_empty_button";
-				UnitButton.pressedSprite = "perk_empty_button";
-				UnitSprite.color = new Color(1,1,1,1);
+				SpecialAttackSprite.spriteName = "perk_empty_button";
+				ImageButton.normalSprite = "perk_empty_button";
+				ImageButton.hoverSprite = "perk_empty_button";
+				ImageButton.pressedSprite = "perk_empty_button";
+				SpecialAttackSprite.color = new Color(1,1,1,1);
 			}
 		}
 		else
 		{
-			if(UnitSprite)
+			if(SpecialAttackSprite)
 			{
-				UnitSprite.color = new Color(1,1,1,1);
+				SpecialAttackSprite.color = new Color(1,1,1,1);
 			}
 
 			string nameID = NameHelper.SpecialAttackSpriteName(this.SpecialAttackType);
 			
-			if(UnitSprite)
+			if(SpecialAttackSprite)
 			{
-				UnitSprite.spriteName = nameID + "_button";
-				UnitButton.normalSprite = nameID + "_button";
-				UnitButton.hoverSprite = nameID + "_button";
-				UnitButton.pressedSprite = nameID + "_button";
-				UnitSprite.color = new Color(1,1,1,1);
+				SpecialAttackSprite.spriteName = nameID + "_button";
+				ImageButton.normalSprite = nameID + "_button";
+				ImageButton.hoverSprite = nameID + "_button";
+				ImageButton.pressedSprite = nameID + "_button";
+				SpecialAttackSprite.color = new Color(1,1,1,1);
 			}
 			
 			if(FrameSprite)
@@ -107,6 +107,6 @@ public class SelectTeamUI_SpecialAttackSelectedSprite : MonoBehaviour {
 		
 		// This is called for both empty and filled slots, so the sprite takes its native size each
 		// time.
-		UnitSprite.MakePixelPerfect();
+		SpecialAttackSprite.MakePixelPerfect();
 	}
 }
