@@ -90,11 +90,11 @@ public class SpecialAttackButton : MonoBehaviour
 	/// </summary>
 	public void UpdateSprite()
 	{
-		string text = NameHelper.SpecialAttackSpriteName(SpecialAttackType);
-		Button.hoverSprite = text + "_button";
-		Button.normalSprite = text + "_button";
-		Button.pressedSprite = text + "_button";
-		Button.transform.Find("Background").GetComponent<UISprite>().spriteName = text + "_button";
+		string nameID = NameHelper.SpecialAttackSpriteName(SpecialAttackType);
+		Button.hoverSprite = nameID + "_button";
+		Button.normalSprite = nameID + "_button";
+		Button.pressedSprite = nameID + "_button";
+		Button.transform.Find("Background").GetComponent<UISprite>().spriteName = nameID + "_button";
 		Slider.transform.Find("Background").GetComponent<UISprite>().spriteName = "perk_buttonoverlay";
 		Slider.transform.Find("Foreground").GetComponent<UISprite>().spriteName = "perk_buttonoverlay";
 	}
