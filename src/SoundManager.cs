@@ -42,8 +42,8 @@ public class SoundManager : MonoBehaviour
 	void Awake ()
 	{
 		instance = this;
-		// Fixed size 27 means every SoundType value must be below 27 or the indexing throws.
-		audioSources = new AudioSource[27];
+		// Sized by SoundType.Count, so every SoundType value must be below Count or the indexing throws.
+		audioSources = new AudioSource[(int)SoundType.Count];
 		for (int i = 0; i < sounds.Length; i++) {
 			// When a SoundType is mapped twice, only the first clip is used.
 			if (audioSources [(int)sounds [i].type] == null) {
