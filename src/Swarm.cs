@@ -80,22 +80,22 @@ public class Swarm : MonoBehaviour
 
 		if (SwarmState == SwarmState.Active)
 		{
-			string hp = HealthPercent;
+			string previousHealthPercent = HealthPercent;
 			
 			HealthPercent = "100";
 			// Health is cut into quarter bands to choose the clip, e.g. 300/500 = 0.6 gives "75"
 			// and exactly 0.75 also gives "75".
-			float hpp = Health / MaxHealth;
+			float healthFraction = Health / MaxHealth;
 			
-			if (hpp > 0.75f)
+			if (healthFraction > 0.75f)
 			{
 				HealthPercent = "100";
 			}
-			else if (hpp > 0.5f)
+			else if (healthFraction > 0.5f)
 			{
 				HealthPercent = "75";
 			}
-			else if (hpp > 0.25f)
+			else if (healthFraction > 0.25f)
 			{
 				HealthPercent = "50";
 			}
@@ -106,7 +106,7 @@ public class Swarm : MonoBehaviour
 			
 			// When the band changes, the two sprites swap roles: the new one shows at full alpha
 			// and the old one fades out below, giving a crossfade.
-			if (HealthPercent != hp)
+			if (HealthPercent != previousHealthPercent)
 			{
 				if (activeSprite == sprite1)
 				{
