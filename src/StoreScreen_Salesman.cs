@@ -59,7 +59,7 @@ public class StoreScreen_Salesman : MonoBehaviour {
     {
         IsAnimating = true;
 
-        for (int doonce = 0; doonce < 10; doonce++)
+        for (int cycle = 0; cycle < 10; cycle++)
         {
 
             TweenPosition.Begin(Hands.gameObject, 0.5f, HandsStartPos);
