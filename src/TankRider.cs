@@ -140,9 +140,9 @@ public class TankRider : MonoBehaviour
 			Transform newTransform = Instantiate(ProjectilePrefabs[i]) as Transform;
 			// Each spawned projectile waits one frame before Initialize and Damage are applied.
 			yield return 0;
-            TankRiderProjectile rider = newTransform.GetComponent<TankRiderProjectile>();
-            rider.Initialize(this);
-            rider.Damage = Damage;
+            TankRiderProjectile projectile = newTransform.GetComponent<TankRiderProjectile>();
+            projectile.Initialize(this);
+            projectile.Damage = Damage;
 		}
 	}
 	
