@@ -250,40 +250,40 @@ public class Tank : GroundUnit
 		Destroy(dustSprite.gameObject);
 		
 		GameObject rotatingObject = gameObject;
-		Hashtable initFadeOut = new Hashtable();
-		initFadeOut.Add("from", 1f);
-		initFadeOut.Add("to", 0.3f);
+		Hashtable tweenArgs = new Hashtable();
+		tweenArgs.Add("from", 1f);
+		tweenArgs.Add("to", 0.3f);
 		// iTween calls SetColor by name, so renaming that method stops the fade.
-		initFadeOut.Add("onupdate", "SetColor");
-		initFadeOut.Add("easetype", iTween.EaseType.linear);
-		initFadeOut.Add("time", 1f);
+		tweenArgs.Add("onupdate", "SetColor");
+		tweenArgs.Add("easetype", iTween.EaseType.linear);
+		tweenArgs.Add("time", 1f);
 		
-		iTween.ValueTo(rotatingObject, initFadeOut);
+		iTween.ValueTo(rotatingObject, tweenArgs);
 		
 		rotatingObject = Base.gameObject;
-		initFadeOut = new Hashtable();
+		tweenArgs = new Hashtable();
 		// Base rises 0.1 and then drops 0.2, ending 0.1 below where it began.
-		initFadeOut.Add("amount", new Vector3(0f, 0.1f, 0));
-		initFadeOut.Add("easetype", iTween.EaseType.easeOutSine);
-		initFadeOut.Add("time", 0.5f);
-		iTween.MoveBy(rotatingObject, initFadeOut);
+		tweenArgs.Add("amount", new Vector3(0f, 0.1f, 0));
+		tweenArgs.Add("easetype", iTween.EaseType.easeOutSine);
+		tweenArgs.Add("time", 0.5f);
+		iTween.MoveBy(rotatingObject, tweenArgs);
 		
 		rotatingObject = Base.gameObject;
-		initFadeOut = new Hashtable();
+		tweenArgs = new Hashtable();
 		// iTween scales RotateBy amounts by 360, so 0.01 is a 3.6° tilt.
-		initFadeOut.Add("amount", new Vector3(0f, 0, 0.01f));
-		initFadeOut.Add("easetype", iTween.EaseType.easeOutSine);
-		initFadeOut.Add("time", 0.5f);
-		iTween.RotateBy(rotatingObject, initFadeOut);
+		tweenArgs.Add("amount", new Vector3(0f, 0, 0.01f));
+		tweenArgs.Add("easetype", iTween.EaseType.easeOutSine);
+		tweenArgs.Add("time", 0.5f);
+		iTween.RotateBy(rotatingObject, tweenArgs);
 		
 		yield return new WaitForSeconds(.5f);
 		
 		rotatingObject = this.Base.gameObject;
-		initFadeOut = new Hashtable();
-		initFadeOut.Add("amount", new Vector3(0f, -.2f, 0));
-		initFadeOut.Add("easetype", iTween.EaseType.easeInSine);
-		initFadeOut.Add("time", .5f);
-		iTween.MoveBy(rotatingObject, initFadeOut);
+		tweenArgs = new Hashtable();
+		tweenArgs.Add("amount", new Vector3(0f, -.2f, 0));
+		tweenArgs.Add("easetype", iTween.EaseType.easeInSine);
+		tweenArgs.Add("time", .5f);
+		iTween.MoveBy(rotatingObject, tweenArgs);
 	}
 	
 	public void SetColor(float a)
