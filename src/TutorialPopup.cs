@@ -103,30 +103,30 @@ public class TutorialPopup : MonoBehaviour
 			showTime -= Time.deltaTime;
 			if (ShouldAlphaIn)
 			{
-				float num = CoreSprite.alpha;
-				if (num < 1f)
+				float alpha = CoreSprite.alpha;
+				if (alpha < 1f)
 				{
 					// With fadeSpeed 2 the fade-in takes about half a second; alpha can end
 					// slightly above 1, which also stops further increments.
-					num += Time.deltaTime * fadeSpeed;
-					CoreSprite.alpha = num;
+					alpha += Time.deltaTime * fadeSpeed;
+					CoreSprite.alpha = alpha;
 					if (LeftArrowOn)
 					{
-						LeftArrow.alpha = num;
+						LeftArrow.alpha = alpha;
 					}
 					if (RightArrowOn)
 					{
-						RightArrow.alpha = num;
+						RightArrow.alpha = alpha;
 					}
 					if (TopArrowOn)
 					{
-						TopArrow.alpha = num;
+						TopArrow.alpha = alpha;
 					}
 					if (BottomArrowOn)
 					{
-						BottomArrow.alpha = num;
+						BottomArrow.alpha = alpha;
 					}
-					TextLabel.alpha = num;
+					TextLabel.alpha = alpha;
 				}
 			}
 			if (ShouldSlideIn)
@@ -160,33 +160,33 @@ public class TutorialPopup : MonoBehaviour
 		}
 		else if (ShouldAlphaIn)
 		{
-			float num2 = CoreSprite.alpha;
-			if (num2 > 0f)
+			float alpha = CoreSprite.alpha;
+			if (alpha > 0f)
 			{
-				num2 -= Time.deltaTime * fadeSpeed;
-				CoreSprite.alpha = num2;
+				alpha -= Time.deltaTime * fadeSpeed;
+				CoreSprite.alpha = alpha;
 				if (LeftArrowOn)
 				{
-					LeftArrow.alpha = num2;
+					LeftArrow.alpha = alpha;
 				}
 				if (RightArrowOn)
 				{
-					RightArrow.alpha = num2;
+					RightArrow.alpha = alpha;
 				}
 				if (TopArrowOn)
 				{
-					TopArrow.alpha = num2;
+					TopArrow.alpha = alpha;
 				}
 				if (BottomArrowOn)
 				{
-					BottomArrow.alpha = num2;
+					BottomArrow.alpha = alpha;
 				}
-				TextLabel.alpha = num2;
+				TextLabel.alpha = alpha;
 				if (MoveArrowsOn)
 				{
 					// Min keeps move arrows from brightening while the main sprite fades out.
-					LeftMoveArrow.alpha = Mathf.Min(num2, LeftMoveArrow.alpha);
-					RightMoveArrow.alpha = Mathf.Min(num2, RightMoveArrow.alpha);
+					LeftMoveArrow.alpha = Mathf.Min(alpha, LeftMoveArrow.alpha);
+					RightMoveArrow.alpha = Mathf.Min(alpha, RightMoveArrow.alpha);
 				}
 				return;
 			}
