@@ -87,10 +87,10 @@ public class TutorialPopup : MonoBehaviour
 			// its layer and unit scale so it renders with that anchor.
 			if (delay <= 0f && ParentAnchor != string.Empty)
 			{
-				GameObject gameObject = GameObject.Find(ParentAnchor);
-				if ((bool)gameObject)
+				GameObject anchor = GameObject.Find(ParentAnchor);
+				if ((bool)anchor)
 				{
-					transform.parent = gameObject.transform;
+					transform.parent = anchor.transform;
 					transform.localPosition = Position;
 					transform.localScale = new Vector3(1f, 1f, 1f);
 					base.gameObject.layer = transform.parent.gameObject.layer;
