@@ -58,14 +58,14 @@ public class UIViewport : MonoBehaviour
         if (topLeft != null && bottomRight != null)
         {
             // This runs in LateUpdate, so the corner widgets have already moved this frame.
-            Vector3 screenPoint = sourceCamera.WorldToScreenPoint(topLeft.position);
-            Vector3 screenPoint2 = sourceCamera.WorldToScreenPoint(bottomRight.position);
+            Vector3 topLeftPoint = sourceCamera.WorldToScreenPoint(topLeft.position);
+            Vector3 bottomRightPoint = sourceCamera.WorldToScreenPoint(bottomRight.position);
 
             // Screen y grows upward, so x comes from the top-left corner and y from the
             // bottom-right one. On 1024x768 with corners at (256,576) and (768,192), the rect is
             // (0.25, 0.25, 0.5, 0.5).
-            Rect currentRect = new Rect(screenPoint.x / Screen.width, screenPoint2.y / Screen.height,
-                                      (screenPoint2.x - screenPoint.x) / Screen.width, (screenPoint.y - screenPoint2.y) / Screen.height);
+            Rect currentRect = new Rect(topLeftPoint.x / Screen.width, bottomRightPoint.y / Screen.height,
+                                      (bottomRightPoint.x - topLeftPoint.x) / Screen.width, (topLeftPoint.y - bottomRightPoint.y) / Screen.height);
 
             // Scaling by rect height keeps world units per pixel equal to a full-screen camera of
             // size fullSize. The rect above gives fullSize * 0.5.
