@@ -368,8 +368,8 @@ public class Upgrades : MonoBehaviour {
 		ArrayList temp = new ArrayList ();
 		
 		foreach (SpecialAttackType specialAttackType in list) {
-			Upgrade baseLevelUpgradeFor = GetBaseLevelUpgradeFor(GroundUnitType.None, specialAttackType);
-			if (baseLevelUpgradeFor != null && gameSaveContainer.ActiveSave().HasUpgrade(baseLevelUpgradeFor.IDTag))
+			Upgrade baseUpgrade = GetBaseLevelUpgradeFor(GroundUnitType.None, specialAttackType);
+			if (baseUpgrade != null && gameSaveContainer.ActiveSave().HasUpgrade(baseUpgrade.IDTag))
 			{
 				temp.Add (specialAttackType);
 			} else if (gameSaveContainer.ActiveSave().GetSpecialAttackCount(specialAttackType) > 0) {
@@ -396,8 +396,8 @@ public class Upgrades : MonoBehaviour {
 		ArrayList temp = new ArrayList ();
 		
 		foreach (GroundUnitType unitType in list) {
-			Upgrade baseLevelUpgradeFor = GetBaseLevelUpgradeFor(unitType, SpecialAttackType.None);
-			if (baseLevelUpgradeFor == null || gameSaveContainer.ActiveSave().HasUpgrade(baseLevelUpgradeFor.IDTag))
+			Upgrade baseUpgrade = GetBaseLevelUpgradeFor(unitType, SpecialAttackType.None);
+			if (baseUpgrade == null || gameSaveContainer.ActiveSave().HasUpgrade(baseUpgrade.IDTag))
 			{
 				temp.Add (unitType);
 			}
