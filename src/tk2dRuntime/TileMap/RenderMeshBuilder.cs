@@ -116,13 +116,13 @@ namespace tk2dRuntime.TileMap
 			// Only materials with triangles become submeshes. The material array keeps the same
 			// order, so submesh i uses material i.
 			List<Material> subMeshMaterials = new List<Material>();
-			int subMeshIndex2 = 0, subMeshCount = 0;
+			int materialIndex = 0, subMeshCount = 0;
 			foreach (List<int> indexList in subMeshIndices) {
 				if (indexList.Count > 0) {
-					subMeshMaterials.Add(tileMap.SpriteCollectionInst.materials[subMeshIndex2]);
+					subMeshMaterials.Add(tileMap.SpriteCollectionInst.materials[materialIndex]);
 					++subMeshCount;
 				}
-				++subMeshIndex2;
+				++materialIndex;
 			}
 			
 			if (subMeshCount > 0) {
