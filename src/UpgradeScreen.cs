@@ -235,7 +235,7 @@ public class UpgradeScreen : MenuScreen, IModalDialogUser {
 			_upgrades.UnlockFreeUpgradesFor(groundUnitType, SpecialAttackType.None, gameSaveContainer);
 			Upgrades.Upgrade u = _upgrades.GetBaseLevelUpgradeFor(groundUnitType, SpecialAttackType.None);
 			if (u == null || gameSaveContainer.ActiveSave().HasUpgrade(u.IDTag)) {
-				newButton = (UpgradeScreen_ItemButton)GameObject.Instantiate(ItemButtonPrefab) as UpgradeScreen_ItemButton;
+				newButton = GameObject.Instantiate(ItemButtonPrefab) as UpgradeScreen_ItemButton;
 				newButton.name = "ItemButton" + (i < 10 ? "0" : "") + i;
 				newButton.transform.parent = ItemButtonGrid.transform;
 				newButton.transform.localPosition = new Vector3(i * ItemButtonGrid.cellWidth, 0, 0);
