@@ -119,8 +119,8 @@ public class UpgradeScreen : MenuScreen, IModalDialogUser {
 	}
 
 	public override void Start() {
-		GameObject gameObject = (GameObject)GameObject.Instantiate(Resources.Load("Config/Upgrades/Upgrades"));
-		_upgrades = gameObject.GetComponent<Upgrades>();
+		GameObject upgradesObject = (GameObject)GameObject.Instantiate(Resources.Load("Config/Upgrades/Upgrades"));
+		_upgrades = upgradesObject.GetComponent<Upgrades>();
 
 		base.Start();
 	}
