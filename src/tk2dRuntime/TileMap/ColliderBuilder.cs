@@ -157,13 +157,13 @@ namespace tk2dRuntime.TileMap
 						
 						// Eight triangles cover the min-y, max-y, max-x and min-x sides; no faces
 						// are built on the two z sides.
-						int[] _localIndices = new int[] {
+						int[] boxIndices = new int[] {
 							// reverse order for proper face normals
 							2,1,0, 3,1,2, 4,5,6, 6,5,7, 
 							6,7,3, 6,3,2, 1,5,4, 0,1,4, 
 						};
 						
-						foreach (int v in _localIndices)
+						foreach (int v in boxIndices)
 							localIndices.Add(baseIndex + v);
 					}
 					else if (def.colliderType == tk2dSpriteDefinition.ColliderType.Mesh) {
