@@ -29,7 +29,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 		SpecialAttackType = type;
 		// An empty slot shows the plain unit frame and makes the cancel sprite fully transparent;
 		// every real attack shows its own sprite with the cancel sprite opaque.
-		if (SpecialAttackType == global::SpecialAttackType.None)
+		if (SpecialAttackType == SpecialAttackType.None)
 		{
 			Button.hoverSprite = "unitFrame";
 			Button.normalSprite = "unitFrame";
@@ -37,7 +37,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "unitFrame";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 0f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Castle_Heal)
+		else if (SpecialAttackType == SpecialAttackType.Castle_Heal)
 		{
 			Button.hoverSprite = "special_tower_button";
 			Button.normalSprite = "special_tower_button";
@@ -45,7 +45,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_tower_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Currency_Fill)
+		else if (SpecialAttackType == SpecialAttackType.Currency_Fill)
 		{
 			Button.hoverSprite = "special_cash_button";
 			Button.normalSprite = "special_cash_button";
@@ -53,7 +53,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_cash_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Inspire)
+		else if (SpecialAttackType == SpecialAttackType.Inspire)
 		{
 			Button.hoverSprite = "special_charge_button";
 			Button.normalSprite = "special_charge_button";
@@ -61,7 +61,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_charge_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Melee_Special_0)
+		else if (SpecialAttackType == SpecialAttackType.Melee_Special_0)
 		{
 			Button.hoverSprite = "special_slash_button";
 			Button.normalSprite = "special_slash_button";
@@ -69,7 +69,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_slash_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Nuke)
+		else if (SpecialAttackType == SpecialAttackType.Nuke)
 		{
 			Button.hoverSprite = "special_kill_button";
 			Button.normalSprite = "special_kill_button";
@@ -77,7 +77,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_kill_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Projectile_Special_0)
+		else if (SpecialAttackType == SpecialAttackType.Projectile_Special_0)
 		{
 			Button.hoverSprite = "special_sling_button";
 			Button.normalSprite = "special_sling_button";
@@ -85,7 +85,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_sling_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Projectile_Volley_0)
+		else if (SpecialAttackType == SpecialAttackType.Projectile_Volley_0)
 		{
 			Button.hoverSprite = "special_arrows_button";
 			Button.normalSprite = "special_arrows_button";
@@ -93,7 +93,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_arrows_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Projectile_Volley_1)
+		else if (SpecialAttackType == SpecialAttackType.Projectile_Volley_1)
 		{
 			Button.hoverSprite = "special_balloon_button";
 			Button.normalSprite = "special_balloon_button";
@@ -101,7 +101,7 @@ public class Loadout_SpecialAttackButton : MonoBehaviour
 			Button.transform.Find("Background").GetComponent<UISprite>().spriteName = "special_balloon_button";
 			transform.Find("CancelSprite").GetComponent<UISprite>().color = new Color(1f, 1f, 1f, 1f);
 		}
-		else if (SpecialAttackType == global::SpecialAttackType.Swarm)
+		else if (SpecialAttackType == SpecialAttackType.Swarm)
 		{
 			Button.hoverSprite = "special_toddler_button";
 			Button.normalSprite = "special_toddler_button";

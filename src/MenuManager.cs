@@ -124,12 +124,12 @@ public class MenuManager : MonoBehaviour
         }
         else if (Tag == "1")
         {
-			((global::LevelSelectScreen)this.LevelSelectScreen).EnableButtons(false);
+			((LevelSelectScreen)this.LevelSelectScreen).EnableButtons(false);
             LevelSelectPopup.Show(GameSaveContainer);
         }
         else if (Tag == "2")
         {
-			((global::LevelSelectScreen)this.LevelSelectScreen).EnableButtons(true);
+			((LevelSelectScreen)this.LevelSelectScreen).EnableButtons(true);
             LevelSelectPopup.Hide();
         }
     }
@@ -244,7 +244,7 @@ public class MenuManager : MonoBehaviour
         else if (menu == "LevelSelectPopup")
         {
             float waitTime = LevelSelectScreen.Show(GameSaveContainer);
-			((global::LevelSelectScreen)LevelSelectScreen).EnableButtons(false);
+			((LevelSelectScreen)LevelSelectScreen).EnableButtons(false);
 			LevelSelectPopup.Show(GameSaveContainer);
         }
         else if (menu == "StoreScreen")

@@ -32,15 +32,15 @@ public class UpgradeScreen_ItemButton : MonoBehaviour {
 		}
 
 		if (ItemButtonType == UpgradeScreen_ItemButtonType.Recruitment) {
-			this.GroundUnitType = global::GroundUnitType.None;
-			this.SpecialAttackType = global::SpecialAttackType.None;
+			this.GroundUnitType = GroundUnitType.None;
+			this.SpecialAttackType = SpecialAttackType.None;
 			this.ItemButtonType = UpgradeScreen_ItemButtonType.Recruitment;
 			spriteName = "recruit";
 			SelectedSprite.spriteName = "unit_selected_buttonoverlay";
 			SelectedSprite.MakePixelPerfect();
 		} else if (ItemButtonType == UpgradeScreen_ItemButtonType.Purchase) {
-			this.GroundUnitType = global::GroundUnitType.None;
-			this.SpecialAttackType = global::SpecialAttackType.None;
+			this.GroundUnitType = GroundUnitType.None;
+			this.SpecialAttackType = SpecialAttackType.None;
 			this.ItemButtonType = UpgradeScreen_ItemButtonType.Purchase;
 			spriteName = "perks";
 			// This nudge adds to the current position, so every further Initialize as Purchase
@@ -48,30 +48,30 @@ public class UpgradeScreen_ItemButton : MonoBehaviour {
 			SelectedSprite.transform.localPosition += new Vector3(-2, 0, 0);
 			SelectedSprite.spriteName = "perks_selected_buttonoverlay";
 			SelectedSprite.MakePixelPerfect();
-		} else if (GroundUnitType != global::GroundUnitType.None) {
+		} else if (GroundUnitType != GroundUnitType.None) {
 			this.GroundUnitType = GroundUnitType;
-			this.SpecialAttackType = global::SpecialAttackType.None;
+			this.SpecialAttackType = SpecialAttackType.None;
 			this.ItemButtonType = UpgradeScreen_ItemButtonType.Unit;
 			spriteName = NameHelper.GroundUnitSpriteName(this.GroundUnitType);
-			if (GroundUnitType == global::GroundUnitType.HeavyCalvary ||
-				GroundUnitType == global::GroundUnitType.HeavyKnight ||
-				GroundUnitType == global::GroundUnitType.Grenadier ||
-				GroundUnitType == global::GroundUnitType.Healer) {
+			if (GroundUnitType == GroundUnitType.HeavyCalvary ||
+				GroundUnitType == GroundUnitType.HeavyKnight ||
+				GroundUnitType == GroundUnitType.Grenadier ||
+				GroundUnitType == GroundUnitType.Healer) {
 				SelectedSprite.spriteName = "eliteunit_selected_buttonoverlay";
 			} else {
 				SelectedSprite.spriteName = "unit_selected_buttonoverlay";
 			}
 			SelectedSprite.MakePixelPerfect();
-		} else if (SpecialAttackType != global::SpecialAttackType.None) {
-			this.GroundUnitType = global::GroundUnitType.None;
+		} else if (SpecialAttackType != SpecialAttackType.None) {
+			this.GroundUnitType = GroundUnitType.None;
 			this.SpecialAttackType = SpecialAttackType;
 			this.ItemButtonType = UpgradeScreen_ItemButtonType.SpecialAttack;
 			spriteName = NameHelper.SpecialAttackSpriteName(this.SpecialAttackType);
 			SelectedSprite.spriteName = "perk_selected_buttonoverlay";
 			SelectedSprite.MakePixelPerfect();
 		} else {
-			this.GroundUnitType = global::GroundUnitType.None;
-			this.SpecialAttackType = global::SpecialAttackType.None;
+			this.GroundUnitType = GroundUnitType.None;
+			this.SpecialAttackType = SpecialAttackType.None;
 			this.ItemButtonType = UpgradeScreen_ItemButtonType.Tower;
 			spriteName = "base";
 			SelectedSprite.spriteName = "base_selected_buttonoverlay";

@@ -419,8 +419,8 @@ public class Upgrades : MonoBehaviour {
 	public class Upgrade
 	{
 		public string IDTag = string.Empty;
-		public GroundUnitType GroundUnitType = global::GroundUnitType.None;
-		public SpecialAttackType SpecialAttackType = global::SpecialAttackType.None;
+		public GroundUnitType GroundUnitType = GroundUnitType.None;
+		public SpecialAttackType SpecialAttackType = SpecialAttackType.None;
         public string Title = string.Empty;
         public string Subtitle = string.Empty;
         public string Description = string.Empty;
