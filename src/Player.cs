@@ -34,7 +34,7 @@ public class Player : GroundUnit {
 	/// ShouldProcessTouch.
 	/// </summary>
 	public LayerMask NGUILayer = 8;
-	private new Camera NGUICamera;
+	private Camera NGUICamera;
 
 	private float direction = 1.0f;
 	private string animationSuffix = string.Empty;
