@@ -270,7 +270,7 @@ public class Swarm : MonoBehaviour
 		// ground below the result uses -100 as the ground height.
 		RaycastHit[] hits = Physics.RaycastAll(this.transform.position, Vector3.down, 1f);
 		
-		float heighestGround = -100f;
+		float highestGround = -100f;
 		
 		for(int i = 0; i < hits.Length; i++)
 		{
@@ -280,15 +280,15 @@ public class Swarm : MonoBehaviour
 			{
 				float trueGround = hit.transform.position.y;
 				
-				if (trueGround > heighestGround)
+				if (trueGround > highestGround)
 				{
-					heighestGround = trueGround;
+					highestGround = trueGround;
 				}
 			}
 		}
 		
 		
-		return this.transform.position.y - heighestGround;		
+		return this.transform.position.y - highestGround;		
 	}
 	
 	protected void AlignToGround()
@@ -300,7 +300,7 @@ public class Swarm : MonoBehaviour
 		
 		RaycastHit[] hits = Physics.RaycastAll(this.transform.position, Vector3.down, 1f);
 		
-		float heighestGround = -100f;
+		float highestGround = -100f;
 		
 		for(int i = 0; i < hits.Length; i++)
 		{
@@ -310,14 +310,14 @@ public class Swarm : MonoBehaviour
 			{
 				float trueGround = hit.transform.position.y;
 				
-				if (trueGround > heighestGround)
+				if (trueGround > highestGround)
 				{
-					heighestGround = trueGround;
+					highestGround = trueGround;
 				}
 			}
 		}
 		
-		transform.position = new Vector3(transform.position.x, heighestGround + GroundOffset, transform.position.z);
+		transform.position = new Vector3(transform.position.x, highestGround + GroundOffset, transform.position.z);
 	}
 
 	private Vector3 GetBottomPoint()
